@@ -1,0 +1,8 @@
+namespace com.albedex.fendaria.HTTP
+{
+    public class DayBookedConfig
+    {
+        public string Day { get; set; }
+        public bool Consumato { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+/*
+ * Map control that also holds a list of custom pins for its markers.
+ */
+using Microsoft.Maui.Controls.Maps;
+
+namespace com.albedex.fendaria.MapRender;
+
+public class CustomMap : Map
+{
+    public List<CustomPin> CustomPins = new();
+}

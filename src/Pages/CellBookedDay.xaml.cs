@@ -1,0 +1,11 @@
+using Microsoft.Maui.Controls;
+
+namespace com.albedex.fendaria.Pages;
+
+public partial class CellBookedDay : ViewCell
+{
+	public CellBookedDay()
+	{
+        InitializeComponent();
+    }
+}
