@@ -1,4 +1,4 @@
-using com.albedex.fendaria.Core.APPWorkSpace;
+using static com.albedex.fendaria.Core.APPWorkSpace;
 using com.albedex.fendaria.Entities;
 using com.albedex.fendaria.HTTP;
 using com.albedex.fendaria.Logs;

@@ -4,7 +4,7 @@
  * code, or shows the warning panel when the code is empty or the badge is inactive. The
  * constructor wires the back button, which logs the tap and pops the page.
  */
-using com.albedex.fendaria.Core.APPWorkSpace;
+using static com.albedex.fendaria.Core.APPWorkSpace;
 using com.albedex.fendaria.Logs;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;

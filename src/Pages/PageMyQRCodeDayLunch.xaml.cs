@@ -2,7 +2,7 @@
  * Shows the user's virtual badge code as text and, each time the page appears, as a QR code when
  * the badge is active; the back button logs a user-action event before leaving the page.
  */
-using com.albedex.fendaria.Core.APPWorkSpace;
+using static com.albedex.fendaria.Core.APPWorkSpace;
 using com.albedex.fendaria.Logs;
 using com.albedex.fendaria.Logs.Entities;
 using Microsoft.Maui.Controls.Xaml;

@@ -4,7 +4,7 @@
  * name and code labels. The handlers either push the change-password page or pop back.
  */
 using System;
-using com.albedex.fendaria.Core.APPWorkSpace;
+using static com.albedex.fendaria.Core.APPWorkSpace;
 using Microsoft.Maui.Controls;
 
 namespace com.albedex.fendaria.Pages
