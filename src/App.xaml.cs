@@ -1,6 +1,5 @@
 using com.albedex.comunicapp;
 using com.albedex.fendaria.Calendar;
-using com.albedex.fendaria.Handler;
 using com.albedex.fendaria.Logs;
 using com.albedex.fendaria.Logs.Entities;
 using com.albedex.fendaria.Pages;
@@ -75,8 +74,10 @@ namespace com.albedex.fendaria
 
             if (string.IsNullOrEmpty(_deviceGUID))
             {
-                Microsoft.Maui.Storage.Preferences.Set("DEVICE_GUID", Guid.NewGuid().ToString());
+                Microsoft.Maui.Storage.Preferences.Set("DEVICE_GUID", _deviceGUID = Guid.NewGuid().ToString());
             }
+            HonestlyticsManager.InitializeData(DeviceInfo.Current.Platform.ToString(), DeviceInfo.Current.VersionString, AppInfo.Current.Name, AppInfo.Current.VersionString,
+                CultureInfo.CurrentCulture.Name, "", DeviceInfo.Current.Idiom.ToString(), APPWorkSpace.GetCurrentAppID());
 
             APPWorkSpace.EventsGetIntance().HttpBaseExecuted += App_HttpBaseExecuted;
             APPWorkSpace.EventsGetIntance().HttpBaseExecuting += App_HttpBaseExecuting;

@@ -30,6 +30,13 @@ namespace com.albedex.fendaria.Core
             };
         }
 
+        /// <summary>The merchant's own supply point (the config's supplyPointId), or null when the config has none.</summary>
+        public static Entities.SupplyPointItem GetCurrentSupplyPoint()
+        {
+            string id = APPWorkSpace.UserConfig?.SupplyPointID;
+            return string.IsNullOrEmpty(id) ? null : new Entities.SupplyPointItem { ID = int.Parse(id) };
+        }
+
         public static void ClearLoginData()
         {
             Preferences.Remove(KeyBaseURL);

@@ -36,6 +36,7 @@ namespace com.albedex.fendaria.Entities
         public string SupplyPointID { get; set; }
         public ProfileItem Profile { get; set; } = new ProfileItem();
         public List<TicketItem> Tickets { get; set; } = new List<TicketItem>();
+        public string TicketsDescription => string.Join("\n", Tickets.Select(t => t.Description));
 
         public VirtualBadgeItem VirtualBadge { get; set; } = new VirtualBadgeItem();
     }

@@ -190,6 +190,7 @@ namespace com.albedex.fendaria.HTTP
                     APPWorkSpace.NewsToRead = JsonConvert.DeserializeObject<List<int>>(jsonNewsToRead.ToString());
                 }
 
+                vUserConfig.Place = APPWorkSpace.UserConfig?.Place;
                 APPWorkSpace.UserConfig = vUserConfig;
             }
             else

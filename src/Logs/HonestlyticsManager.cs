@@ -13,7 +13,7 @@ namespace com.albedex.fendaria.Logs;
 
 public static class HonestlyticsManager
 {
-    static string _honestlyticsEndPoint = "https://analytics.example/honestlytics.api/api/";
+    static string _honestlyticsEndPoint => ServiceURL.HonestlyticsURL;
     /// <summary>
     /// Created lazily by the first RegisterEvent and kept for the rest of the process, so every
     /// event shares one session file.

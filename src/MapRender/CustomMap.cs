@@ -5,7 +5,7 @@ using Microsoft.Maui.Controls.Maps;
 
 namespace com.albedex.fendaria.MapRender;
 
-public class CustomMap : Map
+public class CustomMap : Microsoft.Maui.Controls.Maps.Map
 {
     public List<CustomPin> CustomPins = new();
 }

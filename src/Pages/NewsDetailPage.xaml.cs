@@ -1,14 +1,13 @@
 using com.albedex.comunicapp;
 using com.albedex.fendaria.Core;
-using com.albedex.fendaria.Core.Constants;
 using com.albedex.fendaria.Entities;
 using com.albedex.fendaria.HTTP;
-using ImageAttachment;
 using Microsoft.Maui.Controls;
 using System;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Windows.Input;
 
 namespace com.albedex.fendaria.Pages;
 
@@ -16,6 +15,8 @@ public partial class NewsDetailPage : ContentPage
 {
 
     public static NewsItem SelectedNews;
+
+    public ICommand AttachmentCommand => new Command<string>(async (url) => await FileManager.OpenBrowser(url));
     
     public NewsDetailPage()
 	{

@@ -1,15 +1,20 @@
-using com.albedex.fendaria.UiClasses;
 using Microsoft.Maui.Controls.Shapes;
 
 using com.albedex.fendaria.Controls;
 
-using com.albedex.fendariadata.ClassiStrutturali;
-using com.albedex.fendariadata.Db;
 
 namespace com.albedex.fendaria.Pages;
 
 public partial class PageLoginDayLunch : ContentPage
 {
+    Button btnAccedi, btnSearch, btnAnnulla, btnLogin, btnSpid, btnCancelSpid, btnCancel;
+    Grid panelCommon, panelComune, gridA, panelLogin;
+    Entry eCity, eUsername, ePassword;
+    ListView lstCities, lstMySpidInfo;
+    Label lblNoCities, lblNomeComune, lblResetPassword2;
+    ImageButton showPwd, hidePwd;
+    Frame panelSpids;
+
     public PageLoginDayLunch()
     {
         InitializeComponent();
@@ -179,7 +184,8 @@ public partial class PageLoginDayLunch : ContentPage
         var citiesGrid = new Grid();
         lstCities = new ListView
         {
-            HasUnevenRows = true
+            HasUnevenRows = true,
+            ItemTemplate = new DataTemplate(() => new ch().LoadDataTemplate())
         };
         citiesGrid.Children.Add(lstCities);
         lblNoCities = new Label
@@ -386,7 +392,7 @@ public partial class PageLoginDayLunch : ContentPage
         {
             Text = "Seleziona con quale spid accedere"
         });
-        lstMySpidInfo = new ListView();
+        lstMySpidInfo = new ListView { ItemTemplate = new DataTemplate(LoadDataTemplate) };
         spidStack.Children.Add(lstMySpidInfo);
         btnCancelSpid = new Button
         {

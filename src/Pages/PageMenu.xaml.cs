@@ -6,7 +6,6 @@ using com.albedex.fendaria.Logs;
 using com.albedex.fendaria.Models;
 using com.albedex.fendaria.Services;
 using com.albedex.fendaria.Logs.Entities;
-using com.albedex.fendaria.Validazioni;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Devices;

@@ -4,13 +4,9 @@
  */
 using System.Xml.Serialization;
 using com.albedex.fendaria;
-using BarcodePay;
-using com.albedex.fendaria.RestService;
 using Microsoft.Maui.Controls.Xaml;
 using Microsoft.Maui.Storage;
 using Newtonsoft.Json;
-using com.albedex.fendaria.Classes;
-using com.albedex.fendaria.Pages.PlanningNewDayDayLunch;
 using com.albedex.fendaria.Pages.PasswordOptionsDayLunch;
 
 namespace com.albedex.fendaria.Pages;

@@ -9,7 +9,6 @@ using Microsoft.Maui.Controls.Xaml;
 
 namespace com.albedex.fendaria.Pages
 {
-	[XamlFilePath("Pages\\PageMyQRCodeDayLunch.xaml")]
 	public partial class PageMyQRCodeDayLunch : ContentPage
 	{
 		public PageMyQRCodeDayLunch()

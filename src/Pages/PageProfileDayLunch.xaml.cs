@@ -5,6 +5,7 @@
  */
 using System;
 using static com.albedex.fendaria.Core.APPWorkSpace;
+using com.albedex.fendaria.Core;
 using Microsoft.Maui.Controls;
 
 namespace com.albedex.fendaria.Pages

@@ -99,18 +99,18 @@ namespace com.albedex.fendaria.Pages
         private void BtnBack_Clicked(object? sender, EventArgs e)
         {
             HonestlyticsManager.RegisterEvent(
-                page: "PageProfileMerchant",
-                responsibility: "BtnBack_Clicked",
-                type: UserEventType.user_action);
+                idView: "PageProfileMerchant",
+                idObject: "BtnBack_Clicked",
+                eventType: UserEventType.user_action);
 
             Navigation.PopAsync();
         }
         private void btnEdit_Clicked(object? sender, EventArgs e)
         {
             HonestlyticsManager.RegisterEvent(
-                page: "PageProfileMerchant",
-                responsibility: "btnEdit_Clicked",
-                type: UserEventType.user_action);
+                idView: "PageProfileMerchant",
+                idObject: "btnEdit_Clicked",
+                eventType: UserEventType.user_action);
 
             // Passes whatever pMerchantItem holds right now, which is null if the edit button is
             // tapped before the first load finishes.

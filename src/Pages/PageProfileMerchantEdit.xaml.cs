@@ -9,12 +9,10 @@ namespace com.albedex.fendaria.Pages;
 
 using System;
 using Microsoft.Maui.Controls;
-using com.albedex.fendaria.Processor;
 using com.albedex.fendaria.HTTP;
 using com.albedex.fendaria.Entities;
 using com.albedex.fendaria.Logs.Entities;
 using com.albedex.fendaria.Logs;
-using com.albedex.fendaria.UI;
 
 public partial class PageProfileMerchantEdit : ContentPage
 {

@@ -1,7 +1,5 @@
 using com.albedex.fendaria.Core;
-using com.albedex.fendaria.Core.Entities;
 using com.albedex.fendaria.Entities;
-using com.albedex.fendaria.Fonts;
 using com.albedex.fendaria.HTTP;
 using com.albedex.fendaria.Logs;
 using com.albedex.fendaria.Logs.Entities;

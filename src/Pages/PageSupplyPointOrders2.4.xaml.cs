@@ -7,9 +7,7 @@
  * kept between calls, so each call returns a new, independent cell.
  */
 using com.albedex.fendaria.Controls;
-using com.albedex.fendaria.DataObjects;
 using com.albedex.fendaria.Services;
-using com.albedex.fendaria.AppContext;
 namespace com.albedex.fendaria.Pages;
 
 /// <summary>

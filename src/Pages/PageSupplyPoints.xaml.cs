@@ -221,6 +221,7 @@ public partial class PageSupplyPoints : ContentPage
         MainThread.BeginInvokeOnMainThread(() =>
         {
             this.mainMap.CustomPins.Clear();
+            this.mainMap.Pins.Clear();
 
             foreach (SupplyPointItem lSupplyPointItem in this.pSupplyPoints)
             {

@@ -16,8 +16,11 @@ namespace com.albedex.fendaria.Pages
         /// <summary>
         /// Holds no state, so each call to LoadDataTemplate returns a new, independent cell.
         /// </summary>
-        private sealed class SupplyPointItemTemplate
+        private sealed class di
         {
+            internal object[] parentValues;
+            internal PageSupplyPointsDayLunch root;
+
             /// <summary>
             /// Returns object to match the Func&lt;object&gt; factory that a DataTemplate
             /// constructor takes; the result is always a ViewCell.

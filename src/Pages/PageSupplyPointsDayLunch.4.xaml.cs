@@ -2,8 +2,6 @@
  * Code-behind for the supply page: the constructor only loads the XAML order list, and no
  * BindingContext is assigned here.
  */
-using BarcodePay;
-using com.albedex.fendaria.Classes;
 using com.albedex.fendaria.Pages.PasswordOptionsDayLunch;
 
 namespace com.albedex.fendaria.Pages;

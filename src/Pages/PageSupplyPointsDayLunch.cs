@@ -11,8 +11,11 @@ namespace com.albedex.fendaria.Pages;
 
 public partial class PageSupplyPointsDayLunch : ContentPage
 {
-    private sealed class SupplyPointTemplate
+    private sealed class dj
     {
+        internal object[] parentValues;
+        internal PageSupplyPointsDayLunch root;
+
         internal object LoadDataTemplate()
         {
             Label label = new Label
@@ -64,6 +67,45 @@ public partial class PageSupplyPointsDayLunch : ContentPage
             ViewCell result = new ViewCell();
             result.View = border;
             return result;
+        }
+    }
+
+    /// <summary>A row of the menu list: the menu's name and its description.</summary>
+    private sealed class dk
+    {
+        internal object[] parentValues;
+        internal PageSupplyPointsDayLunch root;
+
+        internal object LoadDataTemplate()
+        {
+            Label name = new Label
+            {
+                FontAttributes = FontAttributes.Bold,
+                FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label)),
+                TextColor = new Color(0.1254902f, 0.1254902f, 0.1254902f, 1f)
+            };
+            name.SetBinding(Label.TextProperty, "Description");
+
+            Label description = new Label { TextColor = Colors.DimGray };
+            description.SetBinding(Label.TextProperty, "MenuDescription");
+
+            StackLayout stackLayout = new StackLayout { Margin = new Thickness(0d, 10d) };
+            stackLayout.Children.Add(name);
+            stackLayout.Children.Add(description);
+
+            return new ViewCell { View = stackLayout };
+        }
+    }
+
+    /// <summary>A row of the dishes list: one course and its dishes, one of which can be chosen.</summary>
+    private sealed class dl
+    {
+        internal object[] parentValues;
+        internal PageSupplyPointsDayLunch root;
+
+        internal object LoadDataTemplate()
+        {
+            return new MyViewCellOld();
         }
     }
 }

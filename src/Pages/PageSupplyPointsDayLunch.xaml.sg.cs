@@ -9,6 +9,13 @@ namespace com.albedex.fendaria.Pages;
 
 public partial class PageSupplyPointsDayLunch : Microsoft.Maui.Controls.ContentPage 
 {
+	private Grid panelCommon, panelComune, panelMenu;
+	private Label viewTitle, lblRist;
+	private Entry eSupply, Note;
+	private Button btnSearch, btnAnnulla, btnBook, btnCancel, btnCancelMenu;
+	private ListView turni, points, lstMenus, primi;
+	private Frame scMenu, Menu;
+
 	[global::System.CodeDom.Compiler.GeneratedCode("Microsoft.Maui.Controls.SourceGen", "1.0.0.0")]  [global::System.Diagnostics.CodeAnalysis.MemberNotNull("panelCommon")][global::System.Diagnostics.CodeAnalysis.MemberNotNull("panelComune")][global::System.Diagnostics.CodeAnalysis.MemberNotNull("viewTitle")][global::System.Diagnostics.CodeAnalysis.MemberNotNull("eSupply")][global::System.Diagnostics.CodeAnalysis.MemberNotNull("btnSearch")][global::System.Diagnostics.CodeAnalysis.MemberNotNull("turni")][global::System.Diagnostics.CodeAnalysis.MemberNotNull("points")][global::System.Diagnostics.CodeAnalysis.MemberNotNull("btnAnnulla")][global::System.Diagnostics.CodeAnalysis.MemberNotNull("panelMenu")][global::System.Diagnostics.CodeAnalysis.MemberNotNull("lblRist")][global::System.Diagnostics.CodeAnalysis.MemberNotNull("scMenu")][global::System.Diagnostics.CodeAnalysis.MemberNotNull("lstMenus")][global::System.Diagnostics.CodeAnalysis.MemberNotNull("Menu")][global::System.Diagnostics.CodeAnalysis.MemberNotNull("Note")][global::System.Diagnostics.CodeAnalysis.MemberNotNull("primi")][global::System.Diagnostics.CodeAnalysis.MemberNotNull("btnBook")][global::System.Diagnostics.CodeAnalysis.MemberNotNull("btnCancel")][global::System.Diagnostics.CodeAnalysis.MemberNotNull("btnCancelMenu")]
 	private void InitializeComponent()
 	{
@@ -99,7 +106,7 @@ public partial class PageSupplyPointsDayLunch : Microsoft.Maui.Controls.ContentP
 		var headerPadding = new OnPlatform<Thickness>();
 		headerPadding.Platforms.Add(new On { Platform = new List<string>(1) { "iOS" }, Value = "30, 30 , 30 , 0" });
 		headerPadding.Platforms.Add(new On { Platform = new List<string>(1) { "Android" }, Value = "30, 0" });
-		headerGrid.SetValue(Layout.PaddingProperty, (Thickness)headerPadding);
+		headerGrid.SetValue(Microsoft.Maui.Controls.Layout.PaddingProperty, (Thickness)headerPadding);
 		headerGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(40) });
 		headerGrid.ColumnDefinitions.Add(new ColumnDefinition());
 		headerGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(40) });
@@ -122,7 +129,7 @@ public partial class PageSupplyPointsDayLunch : Microsoft.Maui.Controls.ContentP
 		panelComune.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
 
 		supplyHeader.SetValue(View.MarginProperty, new Thickness(0));
-		supplyHeader.SetValue(Layout.PaddingProperty, new Thickness(30, 0, 30, 30));
+		supplyHeader.SetValue(Microsoft.Maui.Controls.Layout.PaddingProperty, new Thickness(30, 0, 30, 30));
 		supplyHeader.SetValue(VisualElement.BackgroundColorProperty, new Color(0.1882353f, 0.47058824f, 0.29803923f, 1f));
 		viewTitle.SetValue(Label.FontAttributesProperty, FontAttributes.Bold);
 		viewTitle.SetValue(Label.FontSizeProperty, Device.GetNamedSize(NamedSize.Medium, viewTitle.GetType()));
@@ -133,8 +140,8 @@ public partial class PageSupplyPointsDayLunch : Microsoft.Maui.Controls.ContentP
 		supplySubtitle.SetValue(Label.TextColorProperty, Colors.White);
 		supplySubtitle.SetValue(Label.TextProperty, "Cerca e seleziona dove vuoi prenotare");
 		supplyHeader.Children.Add(supplySubtitle);
-		searchFrame.SetValue(Frame.CornerRadiusProperty, 8f);
-		searchFrame.SetValue(Frame.HasShadowProperty, false);
+		searchFrame.SetValue(Microsoft.Maui.Controls.Frame.CornerRadiusProperty, 8f);
+		searchFrame.SetValue(Microsoft.Maui.Controls.Frame.HasShadowProperty, false);
 		searchFrame.SetValue(VisualElement.IsVisibleProperty, false);
 		searchGrid.ColumnDefinitions.Add(new ColumnDefinition());
 		searchGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
@@ -207,7 +214,7 @@ public partial class PageSupplyPointsDayLunch : Microsoft.Maui.Controls.ContentP
 		panelMenu.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
 
 		menuHeader.SetValue(Grid.RowProperty, 0);
-		menuHeader.SetValue(Layout.PaddingProperty, new Thickness(30, 0, 30, 30));
+		menuHeader.SetValue(Microsoft.Maui.Controls.Layout.PaddingProperty, new Thickness(30, 0, 30, 30));
 		menuHeader.SetValue(VisualElement.BackgroundColorProperty, new Color(0.1882353f, 0.47058824f, 0.29803923f, 1f));
 		lblRist.SetValue(Label.FontAttributesProperty, FontAttributes.Bold);
 		lblRist.SetValue(Label.FontSizeProperty, Device.GetNamedSize(NamedSize.Medium, lblRist.GetType()));
@@ -225,8 +232,8 @@ public partial class PageSupplyPointsDayLunch : Microsoft.Maui.Controls.ContentP
 
 		scMenu.SetValue(Grid.RowProperty, 1);
 		scMenu.SetValue(View.MarginProperty, new Thickness(30, 0));
-		scMenu.SetValue(Frame.CornerRadiusProperty, 8f);
-		scMenu.SetValue(Frame.HasShadowProperty, false);
+		scMenu.SetValue(Microsoft.Maui.Controls.Frame.CornerRadiusProperty, 8f);
+		scMenu.SetValue(Microsoft.Maui.Controls.Frame.HasShadowProperty, false);
 		scMenu.SetValue(VisualElement.IsVisibleProperty, false);
 		scMenu.SetValue(View.VerticalOptionsProperty, LayoutOptions.Start);
 		menuListTitle.SetValue(Label.FontAttributesProperty, FontAttributes.Bold);
@@ -247,8 +254,8 @@ public partial class PageSupplyPointsDayLunch : Microsoft.Maui.Controls.ContentP
 
 		Menu.SetValue(Grid.RowProperty, 1);
 		Menu.SetValue(View.MarginProperty, new Thickness(30, 0));
-		Menu.SetValue(Frame.CornerRadiusProperty, 8f);
-		Menu.SetValue(Frame.HasShadowProperty, false);
+		Menu.SetValue(Microsoft.Maui.Controls.Frame.CornerRadiusProperty, 8f);
+		Menu.SetValue(Microsoft.Maui.Controls.Frame.HasShadowProperty, false);
 		Menu.SetValue(VisualElement.IsVisibleProperty, false);
 		Menu.SetValue(View.VerticalOptionsProperty, LayoutOptions.Start);
 		Note.SetValue(Grid.RowProperty, 1);

@@ -2,7 +2,6 @@
  * Fills a modal error page from a MessageError and wires its two buttons: the arrow button shows
  * or hides the description and swaps its own icon, and OK pops the page off the modal stack.
  */
-using com.albedex.fendaria.Common;
 using com.albedex.fendaria.HTTP;
 
 namespace com.albedex.fendaria.Pages;

@@ -13,7 +13,7 @@ using com.albedex.fendaria.ViewCells;
 using com.albedex.fendaria.Logs.Entities;
 using com.albedex.fendaria.Logs;
 using com.albedex.fendaria.Pages.PasswordOptionsDayLunch;
-using com.albedex.fendaria.SessionManager;
+using com.albedex.fendaria.Calendar;
 
 namespace com.albedex.fendaria.Pages;
 

@@ -1,12 +1,12 @@
 /*
- * Writes one usage session to a text file in the application data folder, with one
+ * Writes one usage session to a text file in the app's data folder (FileSystem.AppDataDirectory), with one
  * semicolon-separated line per record and the visitor line first.
  */
 namespace com.albedex.fendaria.Logs.Entities;
 
 public class LogUserSession : IDisposable
 {
-    static string _filePath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+    static string _filePath = FileSystem.AppDataDirectory;
     StreamWriter _streamWriter;
     static string _deviceGUID;
     /// <summary>

@@ -11,7 +11,6 @@ using Microsoft.Maui.Controls.Xaml;
 using Microsoft.Maui.Graphics;
 
 using com.albedex.fendaria.HTTP;
-using com.albedex.fendaria.Pages.newLogin;
 using Microsoft.Extensions.DependencyInjection;
 using com.albedex.fendaria.HTTP.DayLunch;
 namespace com.albedex.fendaria.Pages.PasswordOptionsDayLunch

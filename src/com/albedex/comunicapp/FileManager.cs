@@ -7,8 +7,6 @@ using System.Threading.Tasks;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Controls;
-using static Android.Icu.Text.CaseMap;
-using AndroidUri = Android.Net.Uri;
 
 namespace com.albedex.comunicapp
 {

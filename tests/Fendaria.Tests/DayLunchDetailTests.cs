@@ -1,0 +1,79 @@
+using com.albedex.fendaria;
+using com.albedex.fendaria.Pages;
+using PhoneHost;
+
+namespace Fendaria.Tests
+{
+    /// <summary>D7 booking detail (QR, cancelling) and D12 news home, App on the phone host against the server stand-in.</summary>
+    public class DayLunchDetailTests
+    {
+        static Phone LogIn(StubServer.ServerHost server, string town, string user, string password)
+        {
+            var phone = Phone.Start(App.DayLunch, server.BaseAddress, Path.Combine(Path.GetTempPath(), "fendaria-tests", Guid.NewGuid().ToString("N")));
+            phone.Do("type eCity " + town);
+            phone.Do("pick lstCities 0");
+            phone.Do("type eUsername " + user);
+            phone.Do("type ePassword " + password);
+            phone.Do("tap btnLogin");
+            return phone;
+        }
+
+        static Button ServiceButton(Phone phone, string text) =>
+            phone.CurrentPage.GetVisualTreeDescendants().OfType<Button>().FirstOrDefault(b => b.Text == text);
+
+        [Fact]
+        public async Task BookingDetailShowsQrAndCancels()
+        {
+            await using var server = await StubServer.ServerHost.StartAsync();
+            using var phone = LogIn(server, "Alfa", "mario", "mario123");
+            var alfa = server.State.Sites.First(s => s.Id == "alfa");
+            var booking = alfa.Bookings.First(b => b.User == "mario" && !b.Consumato);
+
+            phone.WaitUntil(() => ServiceButton(phone, "Pranzo")?.BackgroundColor == Colors.LightGreen);
+            phone.OnUi(() => ServiceButton(phone, "Pranzo").SendClicked());
+            phone.WaitUntil(() => phone.CurrentPage is PageBookingDetailDayLunch);
+            var screen = phone.WaitFor("Senza sale");
+            Assert.Contains("Pasto: PRANZO - Punto d'erogazione:", screen);
+            Assert.Contains(booking.Guid, screen);
+
+            phone.Do("tap qrCode");
+            Assert.IsType<PageBookingDetailDayLunchQrCode>(phone.CurrentPage);
+            Assert.Equal(0.9f, phone.Brightness, 3);
+            phone.Do("tap gridQrCode");
+            Assert.IsType<PageBookingDetailDayLunch>(phone.CurrentPage);
+
+            Assert.Contains("Vuoi davvero disdire", phone.Do("tap btnCancel"));
+            phone.Do("ok");
+            Assert.Equal("Prenotazione disdetta", phone.LastAlert.Message);
+            phone.Do("ok");
+            phone.WaitUntil(() => phone.CurrentPage is pageDashboardDayLunch && ServiceButton(phone, "Pranzo")?.BackgroundColor == Colors.CadetBlue);
+            Assert.DoesNotContain(booking, alfa.Bookings);
+            Assert.Equal(0.5f, phone.Brightness, 3);
+        }
+
+        [Fact]
+        public async Task NewsHomeReadsNewsDownloadsAttachmentAndOpensCalendar()
+        {
+            await using var server = await StubServer.ServerHost.StartAsync();
+            using var phone = LogIn(server, "Beta", "luca", "luca123");
+            phone.WaitUntil(() => phone.CurrentPage is PageHomeDayLunch);
+
+            phone.Do("tap btnNews");
+            phone.Do("tap lstNews 0");
+            phone.WaitFor("Nuovo menu invernale");
+            var news = server.State.Sites.First(s => s.Id == "beta").News.First(n => n.Id == 3);
+            phone.WaitUntil(() => news.ReadBy.Contains("luca"));
+
+            phone.Do("tap AttachmentsPanel 0");
+            Assert.EndsWith("menu-invernale.pdf", phone.LastOpened);
+            Assert.True(File.Exists(phone.LastOpened));
+
+            phone.Do("back");
+            phone.Do("back");
+            phone.Do("tap btnCalendar");
+            Assert.IsType<pageDashboardDayLunch>(phone.CurrentPage);
+            phone.Do("tap btnBack");
+            Assert.IsType<PageHomeDayLunch>(phone.CurrentPage);
+        }
+    }
+}
