@@ -21,6 +21,7 @@ public partial class Dashboard : FlyoutPage
 
     protected override void OnAppearing()
     {
+        base.OnAppearing();
         APPWorkSpace.OnLoginMade += APPWorkSpace_OnLoginMade;
         CheckLoginStatus();	
     }

@@ -123,9 +123,13 @@ public partial class PageDishesDayLunch : ContentPage
                                     Navigation.NavigationStack.ToList();
 
                 var pageToRemove1 =
-                    navigationStack.OfType<PageDishesDayLunch>().FirstOrDefault();
+                    navigationStack.OfType<PageDishesDayLunchNew>().FirstOrDefault();
+
+                var pageToRemove2 =
+                    navigationStack.OfType<PageDishesDayLunchNewBasket>().FirstOrDefault();
 
                 Navigation.RemovePage(pageToRemove1);
+                Navigation.RemovePage(pageToRemove2);
             }
         }
     }

@@ -59,7 +59,7 @@ namespace PhoneHost
                     foreach (var t in p.ToolbarItems) yield return t;
         }
 
-        string NameOf(object e) => names.TryGetValue(e, out var n) ? n : null;
+        string NameOf(object e) => names.TryGetValue(e, out var n) ? n : (e as Element)?.StyleId;
 
         /// <summary>Names the elements held in the fields of a page or of a view the app defines.</summary>
         void Collect(object owner, string prefix)
@@ -114,6 +114,7 @@ namespace PhoneHost
                 case CheckBox cb: Line(depth, name, "checkbox " + (cb.IsChecked ? "[x]" : "[ ]")); return;
                 case Picker pk: Line(depth, name, $"picker \"{pk.SelectedItem}\" of {pk.Items.Count}" + (string.IsNullOrEmpty(pk.Title) ? "" : $" ({pk.Title})")); return;
                 case DatePicker dp: Line(depth, name, "date " + dp.Date?.ToString("yyyy-MM-dd")); return;
+                case ActivityIndicator ai: if (ai.IsRunning) Line(depth, name, "activity (running)"); return;
                 case Image img: if (name != null || tap != "") Line(depth, name, "image " + Src(img.Source) + tap); return;
                 case WebView wv:
                     var web = wv.Source is HtmlWebViewSource h ? Regex.Replace(Regex.Replace(h.Html ?? "", "<[^>]*>", " "), @"\s+", " ").Trim() : (wv.Source as UrlWebViewSource)?.Url;

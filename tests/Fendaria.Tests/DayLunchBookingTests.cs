@@ -44,12 +44,14 @@ namespace Fendaria.Tests
             return day;
         }
 
+        static readonly HashSet<Cell> Shown = new();
+
         /// <summary>The cell of row <paramref name="row"/> of a dishes list, shown as the platform shows it.</summary>
         static ViewCell Row(Phone phone, string list, int row) => phone.OnUi(() =>
         {
             var lv = (ListView)phone.CurrentPage.GetType().GetField(list, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(phone.CurrentPage);
             var cell = (ViewCell)lv.TemplatedItems[row];
-            cell.SendAppearing();
+            if (Shown.Add(cell)) cell.SendAppearing();
             return cell;
         });
 
@@ -134,8 +136,9 @@ namespace Fendaria.Tests
 
             TapDay(phone, day);
             Click(phone, ServiceButton(phone, "Cena"));
-            phone.Do("pick points 0");
-            Assert.Contains("Menu vegetariano", phone.Screen());
+            phone.WaitFor("points 0:");
+            Assert.Contains("0 / | 30 posti", phone.Do("pick points 0"));
+            Assert.Contains("Menu vegetariano", phone.Do("pick turni 0"));
             phone.Do("pick lstMenus 0");
             phone.WaitUntil(() => phone.CurrentPage is PageDishesDayLunch);
             phone.WaitFor("Contorni");
@@ -154,16 +157,43 @@ namespace Fendaria.Tests
             phone.WaitUntil(() => phone.CurrentPage is dialogShowErrorSetBooking);
             Assert.DoesNotContain("lblDesc", phone.Screen());
             Assert.Contains("Seleziona almeno un piatto", phone.Do("tap btnDownUp"));
+            menu.Dishes.Add(cotoletta);
             phone.Do("tap btnOk");
 
-            menu.Dishes.Add(cotoletta);
+            phone.WaitFor("Secondi");
+            TapDish(phone, Row(phone, "primi", 0), 1);
+            TapDish(phone, Row(phone, "primi", 1), 0);
             phone.Do("tap btnBook");
             Assert.Equal("Pasto prenotato", phone.LastAlert.Message);
             phone.Do("ok");
             phone.WaitUntil(() => phone.CurrentPage is pageDashboardDayLunch && CellColor(phone, day) == Colors.LightGreen);
             var booking = alfa.Bookings.Single(b => b.Day == day.ToString("yyyyMMdd") && b.ServiceId == "2");
             Assert.Equal(new[] { "102", "201" }, booking.Dishes);
+            Assert.Equal(1, booking.TurnoId);
             Assert.Equal("Senza glutine", booking.Note);
+        }
+
+        [Fact]
+        public async Task PlainMenuFullShiftShowsMessageAndGoesBackToSupplyPoints()
+        {
+            await using var server = await StubServer.ServerHost.StartAsync();
+            using var phone = LogIn(server, "Alfa", "mario", "mario123");
+            phone.WaitUntil(() => ServiceButton(phone, "Cena") != null);
+            TapDay(phone, NextWeekday());
+            Click(phone, ServiceButton(phone, "Cena"));
+            phone.WaitFor("points 0:");
+            phone.Do("pick points 0");
+            phone.Do("pick turni 0");
+            phone.Do("pick lstMenus 0");
+            phone.WaitFor("Contorni");
+            TapDish(phone, Row(phone, "primi", 0), 0);
+
+            server.State.Sites.First(s => s.Id == "alfa").Shifts[0].SupplyPoints[0].Capacita = 0;
+            phone.Do("tap btnBook");
+            Assert.Equal("Non ci sono più posti disponibili per il turno selezionato", phone.LastAlert.Message);
+            phone.Do("ok");
+            phone.WaitUntil(() => phone.CurrentPage is PageSupplyPointsDayLunch);
+            Assert.Empty(phone.Errors);
         }
 
         /// <summary>Beta (detailed menu, shifts, news): calendar, next weekday, Pranzo, the supply point, the first shift.</summary>
@@ -175,8 +205,8 @@ namespace Fendaria.Tests
             phone.WaitUntil(() => ServiceButton(phone, "Pranzo") != null);
             TapDay(phone, day);
             Click(phone, ServiceButton(phone, "Pranzo"));
-            phone.Do("pick points 0");
-            Assert.Contains("0 /", phone.Screen());
+            phone.WaitFor("points 0:");
+            Assert.Contains("0 /", phone.Do("pick points 0"));
             phone.Do("pick turni 0");
             phone.WaitUntil(() => phone.CurrentPage is dialogSupplyPointNews);
             return phone;
@@ -211,7 +241,7 @@ namespace Fendaria.Tests
             TapDishButton(phone, Row(phone, "primi", 0), 0, "circle_add.png");
             TapDishButton(phone, Row(phone, "primi", 2), 0, "circle_add.png");
             TapDish(phone, Row(phone, "primi", 0), 0);
-            Assert.IsType<DishDetailsPage>(phone.CurrentPage);
+            phone.WaitUntil(() => phone.CurrentPage is DishDetailsPage);
             var details = phone.Screen();
             Assert.Contains("Sfoglia, ragù e besciamella", details);
             Assert.Contains("Ragù (60 g)", details);

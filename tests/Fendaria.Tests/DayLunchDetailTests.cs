@@ -1,4 +1,5 @@
 using com.albedex.fendaria;
+using com.albedex.fendaria.Entities;
 using com.albedex.fendaria.Pages;
 using PhoneHost;
 
@@ -30,11 +31,16 @@ namespace Fendaria.Tests
             var booking = alfa.Bookings.First(b => b.User == "mario" && !b.Consumato);
 
             phone.WaitUntil(() => ServiceButton(phone, "Pranzo")?.BackgroundColor == Colors.LightGreen);
-            phone.OnUi(() => ServiceButton(phone, "Pranzo").SendClicked());
+            phone.Do("tap 1");
             phone.WaitUntil(() => phone.CurrentPage is PageBookingDetailDayLunch);
-            var screen = phone.WaitFor("Senza sale");
+            phone.WaitFor("Senza sale");
+            phone.Settle();
+            var screen = phone.Screen();
             Assert.Contains("Pasto: PRANZO - Punto d'erogazione:", screen);
             Assert.Contains(booking.Guid, screen);
+            var dishes = phone.OnUi(() => phone.CurrentPage.GetVisualTreeDescendants().OfType<ListView>().Single().ItemsSource
+                .Cast<DishesGroup>().Select(g => g.DescriptionGroup + ":" + string.Join(",", g.Select(d => d.piattoDesc))).ToList());
+            Assert.Equal(new[] { "Primi:Pasta al pomodoro", "Secondi:Cotoletta di pollo" }, dishes);
 
             phone.Do("tap qrCode");
             Assert.IsType<PageBookingDetailDayLunchQrCode>(phone.CurrentPage);
@@ -49,6 +55,36 @@ namespace Fendaria.Tests
             phone.WaitUntil(() => phone.CurrentPage is pageDashboardDayLunch && ServiceButton(phone, "Pranzo")?.BackgroundColor == Colors.CadetBlue);
             Assert.DoesNotContain(booking, alfa.Bookings);
             Assert.Equal(0.5f, phone.Brightness, 3);
+        }
+
+        [Fact]
+        public async Task BookingDetailWithoutNoteOnSiteWithoutQr()
+        {
+            await using var server = await StubServer.ServerHost.StartAsync();
+            var alfa = server.State.Sites.First(s => s.Id == "alfa");
+            alfa.DisableBookingQRCode = true;
+            alfa.Bookings.ForEach(b => b.Note = "");
+            using var phone = LogIn(server, "Alfa", "mario", "mario123");
+
+            phone.WaitUntil(() => ServiceButton(phone, "Pranzo")?.BackgroundColor == Colors.LightGreen);
+            phone.Do("tap 1");
+            var screen = phone.WaitFor("Nessuna nota segnalata");
+            Assert.DoesNotContain("qrCode", screen);
+        }
+
+        [Fact]
+        public async Task AttachmentThatCannotBeDownloadedGoesToTheBrowser()
+        {
+            await using var server = await StubServer.ServerHost.StartAsync();
+            var news = server.State.Sites.First(s => s.Id == "beta").News.First(n => n.Id == 3);
+            news.Attachments[0].Url = "http://127.0.0.1:1/menu.pdf";
+            using var phone = LogIn(server, "Beta", "luca", "luca123");
+            phone.WaitUntil(() => phone.CurrentPage is PageHomeDayLunch);
+
+            phone.Do("tap btnNews");
+            phone.Do("tap lstNews 0");
+            phone.Do("tap AttachmentsPanel 0");
+            Assert.Equal("http://127.0.0.1:1/menu.pdf", phone.LastOpened);
         }
 
         [Fact]

@@ -100,6 +100,23 @@ namespace Fendaria.Tests
         }
 
         [Fact]
+        public async Task E2_StoredLoginRefusedByTheNodeReturnsToLogin()
+        {
+            await using var server = await StubServer.ServerHost.StartAsync();
+            var dataDir = NewDataDir();
+            using (var first = StartLoggedOut(server, dataDir))
+            {
+                Login(first, "dipendente1");
+                first.WaitUntil(() => first.CurrentPage is PageHome);
+            }
+            server.State.CentralUsers.First(u => u.Username == "dipendente1").Password = "cambiata";
+
+            using var phone = Phone.Start(App.EasyLunch, server.BaseAddress, dataDir);
+            phone.WaitUntil(() => phone.CurrentPage is PageLogin);
+            Assert.False(phone.OnUi(() => LoginData.Exists));
+        }
+
+        [Fact]
         public async Task E3_ForgottenPasswordSendsTheRequest()
         {
             await using var server = await StubServer.ServerHost.StartAsync();

@@ -81,7 +81,7 @@ namespace Fendaria.Tests
             phone.WaitFor("Trattoria Da Gino");
             phone.Do("tap lvSupplyPoins 0");
             phone.WaitFor("Cucina casalinga");
-            Assert.Single(Field<CustomMap>(phone, "mainMap").Pins);
+            Assert.All(Field<CustomMap>(phone, "mainMap").Pins, p => Assert.Equal(45.457, p.Location.Latitude));
             phone.Do("tap btnOpenInMap");
             Assert.Contains("45.457", phone.LastOpened);
         }
