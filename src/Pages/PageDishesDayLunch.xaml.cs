@@ -123,13 +123,9 @@ public partial class PageDishesDayLunch : ContentPage
                                     Navigation.NavigationStack.ToList();
 
                 var pageToRemove1 =
-                    navigationStack.OfType<PageDishesDayLunchNew>().FirstOrDefault();
-
-                var pageToRemove2 =
-                    navigationStack.OfType<PageDishesDayLunchNewBasket>().FirstOrDefault();
+                    navigationStack.OfType<PageDishesDayLunch>().FirstOrDefault();
 
                 Navigation.RemovePage(pageToRemove1);
-                Navigation.RemovePage(pageToRemove2);
             }
         }
     }

@@ -46,7 +46,8 @@ namespace Fendaria.Tests
 
         static readonly HashSet<Cell> Shown = new();
 
-        /// <summary>The cell of row <paramref name="row"/> of a dishes list, shown as the platform shows it.</summary>
+        /// <summary>The cell of row <paramref name="row"/> of a dishes list; its first showing raises its Appearing, as a
+        /// phone's list does (the host leaves that out), which wires the course's dish selection.</summary>
         static ViewCell Row(Phone phone, string list, int row) => phone.OnUi(() =>
         {
             var lv = (ListView)phone.CurrentPage.GetType().GetField(list, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(phone.CurrentPage);
