@@ -81,6 +81,9 @@ namespace PhoneHost
             // by what it shows: a button, toolbar item or tappable label with that text
             foreach (var (_, e) in shown)
                 if (string.Equals((e as Button)?.Text ?? (e as ToolbarItem)?.Text ?? (e as Label)?.Text, name, StringComparison.OrdinalIgnoreCase)) return e;
+            // or, with no text, by the file name of its image (glutine.png)
+            foreach (var (_, e) in shown)
+                if (e is Button { Text: null or "" } or ImageButton && string.Equals(Path.GetFileName(Src((e as Button)?.ImageSource ?? (e as ImageButton)?.Source)), name, StringComparison.OrdinalIgnoreCase)) return e;
             return null;
         }
 

@@ -18,12 +18,15 @@ namespace PhoneHost
             public Cell Cell;
             public Element View;
             public List<Element> Tappables = new();
+            /// <summary>Lists inside the row (a course's dishes), drawn under it.</summary>
+            public List<Element> Lists = new();
         }
 
         Dictionary<object, string> names = new(ReferenceEqualityComparer.Instance);
         readonly List<(string Name, Element Element)> shown = new();
         readonly Dictionary<Element, List<Row>> rows = new(ReferenceEqualityComparer.Instance);
         readonly ConditionalWeakTable<ItemsView, Dictionary<object, View>> itemViews = new();
+        readonly ConditionalWeakTable<Cell, object> appeared = new();
         StringBuilder sb;
 
         /// <summary>The current screen as text.</summary>
@@ -95,11 +98,16 @@ namespace PhoneHost
 
         static string Flags(VisualElement v) => v.IsEnabled ? "" : " (disabled)";
 
+        // the colour a view is drawn on (a booked day, a booked service), from itself or the first view inside it that has one
+        static Color BgColor(Element e) => e is VisualElement { BackgroundColor: { Alpha: > 0 } bg } ? bg
+            : ((IVisualTreeElement)e).GetVisualChildren().OfType<Element>().Select(BgColor).FirstOrDefault(c => c != null);
+        static string Bg(Element e) => BgColor(e) is { } c ? $" [bg {c.ToArgbHex()}]" : "";
+
         void Walk(Element e, int depth)
         {
             if (e is VisualElement ve && !ve.IsVisible) return;
             var name = NameOf(e);
-            if (name != null || HasTap(e)) shown.Add((name, e));
+            if (name != null || HasTap(e) || e is Button or ImageButton) shown.Add((name, e));
             if (e is not Page && e.GetType().Assembly != typeof(Element).Assembly) Collect(e, name != null ? name + "." : "");
             var tap = HasTap(e) ? " (tap)" : "";
             switch (e)
@@ -108,7 +116,7 @@ namespace PhoneHost
                 case Entry en: Line(depth, name, $"entry \"{en.Text}\"" + (string.IsNullOrEmpty(en.Placeholder) ? "" : $" ({en.Placeholder})") + (en.IsPassword ? " password" : "") + Flags(en)); return;
                 case Editor ed: Line(depth, name, $"editor \"{ed.Text}\"" + (string.IsNullOrEmpty(ed.Placeholder) ? "" : $" ({ed.Placeholder})") + Flags(ed)); return;
                 case SearchBar sbar: Line(depth, name, $"search \"{sbar.Text}\"" + (string.IsNullOrEmpty(sbar.Placeholder) ? "" : $" ({sbar.Placeholder})")); return;
-                case Button b: Line(depth, name, $"button \"{b.Text}\"" + (b.ImageSource != null && string.IsNullOrEmpty(b.Text) ? " " + Src(b.ImageSource) : "") + Flags(b)); return;
+                case Button b: Line(depth, name, $"button \"{b.Text}\"" + (b.ImageSource != null && string.IsNullOrEmpty(b.Text) ? " " + Src(b.ImageSource) : "") + Bg(b) + Flags(b)); return;
                 case ImageButton ib: Line(depth, name, $"imagebutton {Src(ib.Source)}" + Flags(ib)); return;
                 case Switch sw: Line(depth, name, "switch " + (sw.IsToggled ? "on" : "off")); return;
                 case CheckBox cb: Line(depth, name, "checkbox " + (cb.IsChecked ? "[x]" : "[ ]")); return;
@@ -122,6 +130,14 @@ namespace PhoneHost
                 case ListView lv: DrawListView(lv, name, depth); return;
                 case ItemsView iv: DrawItemsView(iv, name, depth); return;
             }
+            // buttons with no text in a named layout also go by the layout and their index (hsFilterAllergeni[0])
+            if (e is Layout named && name != null)
+                for (int i = 0; i < named.Children.Count; i++)
+                    if (named.Children[i] is ImageButton or Button { Text: null or "" } && named.Children[i] is VisualElement { IsVisible: true } child)
+                    {
+                        shown.Add(($"{name}[{i}]", child));
+                        names.TryAdd(child, $"{name}[{i}]");
+                    }
             if (e is Layout layout && BindableLayout.GetItemsSource(layout) != null)
             {
                 var list = new List<Row>();
@@ -137,7 +153,7 @@ namespace PhoneHost
                 // a tappable view the app defines (a calendar cell, a tile) is drawn on one line
                 var parts = new List<string>();
                 RowText(e, new Row { View = e }, parts);
-                Line(depth, name, e.GetType().Name + " \"" + string.Join(" | ", parts.Where(p => !string.IsNullOrWhiteSpace(p))) + "\"" + tap);
+                Line(depth, name, e.GetType().Name + " \"" + string.Join(" | ", parts.Where(p => !string.IsNullOrWhiteSpace(p))) + "\"" + Bg(e) + tap);
                 AddNamed(e);
                 return;
             }
@@ -164,11 +180,20 @@ namespace PhoneHost
         {
             if (lv.Header is View hv) Walk(hv, depth);
             var list = new List<Row>();
+            void Add(Cell cell)
+            {
+                // the list shows the row: its cell appears, once, as on a phone
+                if (appeared.TryAdd(cell, null)) cell.SendAppearing();
+                list.Add(new Row { Index = list.Count, Item = cell.BindingContext, Cell = cell, View = cell is ViewCell vc ? vc.View : cell });
+            }
             var cells = lv.TemplatedItems;
             for (int i = 0; i < cells.Count; i++)
             {
-                var cell = cells[i];
-                list.Add(new Row { Index = i, Item = cell.BindingContext, Cell = cell, View = cell is ViewCell vc ? vc.View : cell });
+                if (!lv.IsGroupingEnabled) { Add(cells[i]); continue; }
+                // a grouped list: the group's header, then its rows (numbered as the list numbers them)
+                var group = ((ITemplatedItemsList<Cell>)cells).GetGroup(i);
+                Add(group.HeaderContent);
+                for (int j = 0; j < group.Count; j++) Add(group[j]);
             }
             DrawRows(lv, name, depth, list);
             if (lv.Footer is View fv) Walk(fv, depth);
@@ -206,10 +231,17 @@ namespace PhoneHost
             Line(depth, name, $"list ({list.Count})");
             foreach (var r in list)
             {
+                // fields of a row the app defines (its inner lists) are named LIST[N].FIELD
+                if ((r.Cell ?? (object)r.View) is { } holder && holder.GetType().Assembly != typeof(Element).Assembly) Collect(holder, $"{name ?? "row"}[{r.Index}].");
                 var parts = new List<string>();
                 if (r.View is Cell c) parts.Add(c is TextCell tc ? tc.Text + (string.IsNullOrEmpty(tc.Detail) ? "" : " | " + tc.Detail) : c.ToString());
                 else RowText(r.View, r, parts);
                 Line(depth + 1, $"{name ?? "row"} {r.Index}", string.Join(" | ", parts.Where(p => !string.IsNullOrWhiteSpace(p))));
+                for (int k = 0; k < r.Lists.Count; k++)
+                {
+                    names.TryAdd(r.Lists[k], $"{name ?? "row"}[{r.Index}].list{k}");
+                    Walk(r.Lists[k], depth + 2);
+                }
             }
         }
 
@@ -219,6 +251,7 @@ namespace PhoneHost
             if (e is VisualElement ve && !ve.IsVisible) return;
             string Mark(string text) { row.Tappables.Add(e); return $"{{{row.Tappables.Count - 1}:{text}}}"; }
             bool tap = HasTap(e) && e != row.View;
+            if (e is ListView or ItemsView && e != row.View) { row.Lists.Add(e); return; }
             switch (e)
             {
                 case Label l: parts.Add(tap ? Mark(LabelText(l)) : LabelText(l)); return;

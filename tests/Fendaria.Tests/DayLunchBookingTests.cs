@@ -44,40 +44,6 @@ namespace Fendaria.Tests
             return day;
         }
 
-        static readonly HashSet<Cell> Shown = new();
-
-        /// <summary>The cell of row <paramref name="row"/> of a dishes list; its first showing raises its Appearing, as a
-        /// phone's list does (the host leaves that out), which wires the course's dish selection.</summary>
-        static ViewCell Row(Phone phone, string list, int row) => phone.OnUi(() =>
-        {
-            var lv = (ListView)phone.CurrentPage.GetType().GetField(list, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(phone.CurrentPage);
-            var cell = (ViewCell)lv.TemplatedItems[row];
-            if (Shown.Add(cell)) cell.SendAppearing();
-            return cell;
-        });
-
-        /// <summary>Taps dish <paramref name="dish"/> in the course list of a row.</summary>
-        static void TapDish(Phone phone, ViewCell row, int dish)
-        {
-            phone.OnUi(() =>
-            {
-                var dishes = row.View.GetVisualTreeDescendants().OfType<ListView>().First();
-                dishes.NotifyRowTapped(dish, dishes.TemplatedItems[dish]);
-            });
-            phone.Settle();
-        }
-
-        static void TapDishButton(Phone phone, ViewCell row, int dish, string image)
-        {
-            phone.OnUi(() =>
-            {
-                var dishes = row.View.GetVisualTreeDescendants().OfType<ListView>().First();
-                var cell = (ViewCell)dishes.TemplatedItems[dish];
-                cell.View.GetVisualTreeDescendants().OfType<ImageButton>().First(b => ((FileImageSource)b.Source).File == image).SendClicked();
-            });
-            phone.Settle();
-        }
-
         [Fact]
         public async Task CalendarColoursMonthsAndServiceButtons()
         {
@@ -148,8 +114,8 @@ namespace Fendaria.Tests
             Assert.Equal("Per prenotare devi selezionare almeno un piatto.", phone.LastAlert.Message);
             phone.Do("ok");
 
-            TapDish(phone, Row(phone, "primi", 0), 1);
-            TapDish(phone, Row(phone, "primi", 1), 0);
+            phone.Do("pick primi[0].dishes 1");
+            phone.Do("pick primi[1].dishes 0");
             phone.Do("type Note Senza glutine");
             var menu = alfa.SupplyPoints[0].Menus[0];
             var cotoletta = menu.Dishes.First(d => d.Id == "201");
@@ -162,8 +128,8 @@ namespace Fendaria.Tests
             phone.Do("tap btnOk");
 
             phone.WaitFor("Secondi");
-            TapDish(phone, Row(phone, "primi", 0), 1);
-            TapDish(phone, Row(phone, "primi", 1), 0);
+            phone.Do("pick primi[0].dishes 1");
+            phone.Do("pick primi[1].dishes 0");
             phone.Do("tap btnBook");
             Assert.Equal("Pasto prenotato", phone.LastAlert.Message);
             phone.Do("ok");
@@ -187,7 +153,7 @@ namespace Fendaria.Tests
             phone.Do("pick turni 0");
             phone.Do("pick lstMenus 0");
             phone.WaitFor("Contorni");
-            TapDish(phone, Row(phone, "primi", 0), 0);
+            phone.Do("pick primi[0].dishes 0");
 
             server.State.Sites.First(s => s.Id == "alfa").Shifts[0].SupplyPoints[0].Capacita = 0;
             phone.Do("tap btnBook");
@@ -217,8 +183,6 @@ namespace Fendaria.Tests
         public async Task DetailedMenuFiltersDetailsBasketAndBooks()
         {
             await using var server = await StubServer.ServerHost.StartAsync();
-            var beta = server.State.Sites.First(s => s.Id == "beta");
-            beta.IsActiveNote = true;
             var day = NextWeekday();
             using var phone = OpenDetailedMenu(server, day);
             phone.Do("tap BtnClose");
@@ -230,18 +194,17 @@ namespace Fendaria.Tests
             phone.Do("type tbSearch ");
             var courses = phone.OnUi(() => page.FindByName<HorizontalStackLayout>("hsFilter").Children.OfType<Button>().ToList());
             Assert.Equal(new[] { "Primi", "Secondi", "Frutta" }, courses.Select(b => b.Text));
-            Click(phone, courses[1]);
+            phone.Do("tap Secondi");
             Assert.Equal(Color.FromArgb("#262626"), courses[1].BackgroundColor);
 
-            var allergens = phone.OnUi(() => page.FindByName<HorizontalStackLayout>("hsFilterAllergeni").Children.OfType<Button>().ToList());
-            Click(phone, allergens.First(b => ((Allergen)b.BindingContext).Name == "Glutine"));
+            phone.Do("tap glutine.png");
             var shown = phone.OnUi(() => ((List<DishGroup>)page.FindByName<ListView>("primi").ItemsSource).SelectMany(g => g.Dishes).Select(d => d.piattoID).ToList());
             Assert.Equal(new[] { "402", "601" }, shown);
-            Click(phone, allergens.First(b => ((Allergen)b.BindingContext).Name == "Glutine"));
+            phone.Do("tap glutine.png");
 
-            TapDishButton(phone, Row(phone, "primi", 0), 0, "circle_add.png");
-            TapDishButton(phone, Row(phone, "primi", 2), 0, "circle_add.png");
-            TapDish(phone, Row(phone, "primi", 0), 0);
+            phone.Do("tap primi[0].dishes 0 0");
+            phone.Do("tap primi[2].dishes 0 0");
+            phone.Do("pick primi[0].dishes 0");
             phone.WaitUntil(() => phone.CurrentPage is DishDetailsPage);
             var details = phone.Screen();
             Assert.Contains("Sfoglia, ragù e besciamella", details);
@@ -252,13 +215,13 @@ namespace Fendaria.Tests
 
             phone.Do("tap btnBook");
             Assert.IsType<PageDishesDayLunchNewBasket>(phone.CurrentPage);
-            TapDishButton(phone, Row(phone, "primi", 1), 0, "circle_x.png");
+            phone.Do("tap primi[1].dishes 0 0");
             Assert.Single(phone.OnUi(() => (List<DishGroup>)phone.CurrentPage.FindByName<ListView>("primi").ItemsSource));
             phone.Do("type Note Al tavolo");
             phone.Do("tap btnBook");
             Assert.Equal("Pasto prenotato", phone.LastAlert.Message);
             phone.Do("ok");
-            var booking = beta.Bookings.Single(b => b.User == "luca" && b.Day == day.ToString("yyyyMMdd"));
+            var booking = server.State.Sites.First(s => s.Id == "beta").Bookings.Single(b => b.User == "luca" && b.Day == day.ToString("yyyyMMdd"));
             Assert.Equal(new[] { "401" }, booking.Dishes);
             Assert.Equal(1, booking.TurnoId);
             Assert.Equal("Al tavolo", booking.Note);
