@@ -63,6 +63,9 @@ namespace PhoneHost
 
         void Boot(string mode, string server)
         {
+            // the host's own waits (OnUi, Settle) hold pool threads: the app's background work (SQLite, HTTP) must not queue behind them
+            ThreadPool.GetMinThreads(out var workers, out var io);
+            if (workers < 16) ThreadPool.SetMinThreads(16, io);
             HttpInFlight.Start();
             HostDispatcherProvider.Instance.Current = new HostDispatcher(ui);
             if (DispatcherProvider.Current != HostDispatcherProvider.Instance)

@@ -102,6 +102,8 @@ namespace PhoneHost
         static Color BgColor(Element e) => e is VisualElement { BackgroundColor: { Alpha: > 0 } bg } ? bg
             : ((IVisualTreeElement)e).GetVisualChildren().OfType<Element>().Select(BgColor).FirstOrDefault(c => c != null);
         static string Bg(Element e) => BgColor(e) is { } c ? $" [bg {c.ToArgbHex()}]" : "";
+        // a tappable view's text drawn in another colour than black (a day of another month, greyed)
+        static string Fg(Element e) => ((IVisualTreeElement)e).GetVisualTreeDescendants().OfType<Label>().FirstOrDefault()?.TextColor is { } c && c.ToArgbHex() != Colors.Black.ToArgbHex() ? $" [fg {c.ToArgbHex()}]" : "";
 
         void Walk(Element e, int depth)
         {
@@ -127,6 +129,10 @@ namespace PhoneHost
                 case WebView wv:
                     var web = wv.Source is HtmlWebViewSource h ? Regex.Replace(Regex.Replace(h.Html ?? "", "<[^>]*>", " "), @"\s+", " ").Trim() : (wv.Source as UrlWebViewSource)?.Url;
                     Line(depth, name, "web \"" + (web?.Length > 400 ? web[..400] + "..." : web) + "\""); return;
+                case Microsoft.Maui.Controls.Maps.Map map:
+                    Line(depth, name, $"map ({map.Pins.Count} pins)");
+                    foreach (var pin in map.Pins) Line(depth + 1, null, $"pin \"{pin.Label}\" {pin.Address} ({pin.Location?.Latitude}, {pin.Location?.Longitude})");
+                    return;
                 case ListView lv: DrawListView(lv, name, depth); return;
                 case ItemsView iv: DrawItemsView(iv, name, depth); return;
             }
@@ -153,7 +159,7 @@ namespace PhoneHost
                 // a tappable view the app defines (a calendar cell, a tile) is drawn on one line
                 var parts = new List<string>();
                 RowText(e, new Row { View = e }, parts);
-                Line(depth, name, e.GetType().Name + " \"" + string.Join(" | ", parts.Where(p => !string.IsNullOrWhiteSpace(p))) + "\"" + Bg(e) + tap);
+                Line(depth, name, e.GetType().Name + " \"" + string.Join(" | ", parts.Where(p => !string.IsNullOrWhiteSpace(p))) + "\"" + Bg(e) + Fg(e) + tap);
                 AddNamed(e);
                 return;
             }
