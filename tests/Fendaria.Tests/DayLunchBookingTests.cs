@@ -10,7 +10,7 @@ namespace Fendaria.Tests
     /// <summary>D3 calendar, D4 plain booking, D5 detailed booking, D6 supply point news: App on the phone host against the server stand-in.</summary>
     public class DayLunchBookingTests
     {
-        static Phone LogIn(StubServer.ServerHost server, string town, string user, string password)
+        internal static Phone LogIn(StubServer.ServerHost server, string town, string user, string password)
         {
             var phone = Phone.Start(App.DayLunch, server.BaseAddress, Path.Combine(Path.GetTempPath(), "fendaria-tests", Guid.NewGuid().ToString("N")));
             phone.Do("type eCity " + town);
@@ -28,7 +28,7 @@ namespace Fendaria.Tests
         static void TapDay(Phone phone, DateTime day) =>
             phone.Do($"tap lstCalendarCells[{Cells(phone).FindIndex(c => ((CalendarDayItem)c.BindingContext).Date == day)}]");
 
-        static Button ServiceButton(Phone phone, string text) =>
+        internal static Button ServiceButton(Phone phone, string text) =>
             phone.OnUi(() => phone.CurrentPage.GetVisualTreeDescendants().OfType<Button>().FirstOrDefault(b => b.Text == text && b.IsVisible));
 
         static void Click(Phone phone, Button button)

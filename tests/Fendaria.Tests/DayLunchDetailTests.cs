@@ -8,29 +8,15 @@ namespace Fendaria.Tests
     /// <summary>D7 booking detail (QR, cancelling) and D12 news home, App on the phone host against the server stand-in.</summary>
     public class DayLunchDetailTests
     {
-        static Phone LogIn(StubServer.ServerHost server, string town, string user, string password)
-        {
-            var phone = Phone.Start(App.DayLunch, server.BaseAddress, Path.Combine(Path.GetTempPath(), "fendaria-tests", Guid.NewGuid().ToString("N")));
-            phone.Do("type eCity " + town);
-            phone.Do("pick lstCities 0");
-            phone.Do("type eUsername " + user);
-            phone.Do("type ePassword " + password);
-            phone.Do("tap btnLogin");
-            return phone;
-        }
-
-        static Button ServiceButton(Phone phone, string text) =>
-            phone.CurrentPage.GetVisualTreeDescendants().OfType<Button>().FirstOrDefault(b => b.Text == text);
-
         [Fact]
         public async Task BookingDetailShowsQrAndCancels()
         {
             await using var server = await StubServer.ServerHost.StartAsync();
-            using var phone = LogIn(server, "Alfa", "mario", "mario123");
+            using var phone = DayLunchBookingTests.LogIn(server, "Alfa", "mario", "mario123");
             var alfa = server.State.Sites.First(s => s.Id == "alfa");
             var booking = alfa.Bookings.First(b => b.User == "mario" && !b.Consumato);
 
-            phone.WaitUntil(() => ServiceButton(phone, "Pranzo")?.BackgroundColor == Colors.LightGreen);
+            phone.WaitUntil(() => DayLunchBookingTests.ServiceButton(phone, "Pranzo")?.BackgroundColor == Colors.LightGreen);
             phone.Do("tap 1");
             phone.WaitUntil(() => phone.CurrentPage is PageBookingDetailDayLunch);
             phone.WaitFor("Senza sale");
@@ -52,7 +38,7 @@ namespace Fendaria.Tests
             phone.Do("ok");
             Assert.Equal("Prenotazione disdetta", phone.LastAlert.Message);
             phone.Do("ok");
-            phone.WaitUntil(() => phone.CurrentPage is pageDashboardDayLunch && ServiceButton(phone, "Pranzo")?.BackgroundColor == Colors.CadetBlue);
+            phone.WaitUntil(() => phone.CurrentPage is pageDashboardDayLunch && DayLunchBookingTests.ServiceButton(phone, "Pranzo")?.BackgroundColor == Colors.CadetBlue);
             Assert.DoesNotContain(booking, alfa.Bookings);
             Assert.Equal(0.5f, phone.Brightness, 3);
         }
@@ -64,9 +50,9 @@ namespace Fendaria.Tests
             var alfa = server.State.Sites.First(s => s.Id == "alfa");
             alfa.DisableBookingQRCode = true;
             alfa.Bookings.ForEach(b => b.Note = "");
-            using var phone = LogIn(server, "Alfa", "mario", "mario123");
+            using var phone = DayLunchBookingTests.LogIn(server, "Alfa", "mario", "mario123");
 
-            phone.WaitUntil(() => ServiceButton(phone, "Pranzo")?.BackgroundColor == Colors.LightGreen);
+            phone.WaitUntil(() => DayLunchBookingTests.ServiceButton(phone, "Pranzo")?.BackgroundColor == Colors.LightGreen);
             phone.Do("tap 1");
             var screen = phone.WaitFor("Nessuna nota segnalata");
             Assert.DoesNotContain("qrCode", screen);
@@ -78,7 +64,7 @@ namespace Fendaria.Tests
             await using var server = await StubServer.ServerHost.StartAsync();
             var news = server.State.Sites.First(s => s.Id == "beta").News.First(n => n.Id == 3);
             news.Attachments[0].Url = "http://127.0.0.1:1/menu.pdf";
-            using var phone = LogIn(server, "Beta", "luca", "luca123");
+            using var phone = DayLunchBookingTests.LogIn(server, "Beta", "luca", "luca123");
             phone.WaitUntil(() => phone.CurrentPage is PageHomeDayLunch);
 
             phone.Do("tap btnNews");
@@ -91,7 +77,7 @@ namespace Fendaria.Tests
         public async Task NewsHomeReadsNewsDownloadsAttachmentAndOpensCalendar()
         {
             await using var server = await StubServer.ServerHost.StartAsync();
-            using var phone = LogIn(server, "Beta", "luca", "luca123");
+            using var phone = DayLunchBookingTests.LogIn(server, "Beta", "luca", "luca123");
             phone.WaitUntil(() => phone.CurrentPage is PageHomeDayLunch);
 
             phone.Do("tap btnNews");
