@@ -8,11 +8,8 @@ namespace Fendaria.Tests
     {
         static Phone LoginMerchant(StubServer.ServerHost server)
         {
-            var dataDir = Path.Combine(Path.GetTempPath(), "fendaria-tests", Guid.NewGuid().ToString("N"));
-            var phone = Phone.Start("EASY_LUNCH", server.BaseAddress, dataDir);
-            phone.Do("type eUsername esercente1");
-            phone.Do("type ePassword pass123");
-            phone.Do("tap btnLogin");
+            var phone = EasyLunchAccountTests.StartLoggedOut(server);
+            EasyLunchAccountTests.Login(phone, "esercente1");
             phone.WaitUntil(() => phone.CurrentPage is PageHome);
             return phone;
         }
