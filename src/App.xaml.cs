@@ -388,7 +388,7 @@ namespace com.albedex.fendaria
         //particolarità con anno scolastico che va da settembre ad agosto
         public static DateTime GetStartDateScholarYear(DateTime rifdate)
         {
-            return new DateTime(rifdate.Year - 1, 9, 1);
+            return new DateTime(rifdate.Month < 9 ? rifdate.Year - 1 : rifdate.Year, 9, 1);
         }
 
         public static DateTime GetLastDateScholarYear(DateTime rifdate)

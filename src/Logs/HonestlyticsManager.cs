@@ -84,14 +84,14 @@ public static class HonestlyticsManager
 
     /// <summary>
     /// Sends the file under the form field "file" with its own name. Returns false if opening or
-    /// sending throws, and true once the response body has been read.
+    /// sending throws or the server answers with an error status, and true once it has accepted the file.
     /// </summary>
     public static async Task<bool> SendLog(FileInfo fi)
     {
         var pack = APPWorkSpace.GetCurrentAppID();
         try
         {
-            var httpClient = new HttpClient();
+            using var httpClient = new HttpClient();
 
             using var fileStream = File.OpenRead(fi.FullName);
             using var request = new HttpRequestMessage(HttpMethod.Post, _honestlyticsEndPoint + "File/HonestlyticsAdd");
@@ -103,7 +103,7 @@ public static class HonestlyticsManager
             request.Content = multipartContent;
             var response = await httpClient.SendAsync(request);
             var responseContent = await response.Content.ReadAsStringAsync();
-            return true;
+            return response.IsSuccessStatusCode;
         }
         catch (Exception ex)
         {

@@ -51,9 +51,31 @@ namespace Fendaria.Tests
             Assert.True(File.Exists(first));
             var second = Assert.Single(AgeSessionFiles(guid, 1));
 
+            // the server answers the uploads with an error: both stay (the files go one after the other)
+            var port = new TcpListener(IPAddress.Loopback, 0);
+            port.Start();
+            var refusing = new HttpListener();
+            refusing.Prefixes.Add($"http://127.0.0.1:{((IPEndPoint)port.LocalEndpoint).Port}/");
+            port.Stop();
+            refusing.Start();
+            using (Phone.Start(App.DayLunch, refusing.Prefixes.First(), dataDir))
+            {
+                for (var uploads = 0; uploads < 2;)
+                {
+                    var call = await refusing.GetContextAsync().WaitAsync(TimeSpan.FromSeconds(30));
+                    if (call.Request.Url.AbsolutePath.EndsWith("/File/HonestlyticsAdd") && ++uploads == 2)
+                        Assert.True(File.Exists(first) && File.Exists(second));
+                    call.Request.InputStream.CopyTo(Stream.Null);
+                    call.Response.StatusCode = 500;
+                    call.Response.Close();
+                }
+            }
+            refusing.Stop();
+            var third = Assert.Single(AgeSessionFiles(guid, 2));
+
             using (var phone = Phone.Start(App.DayLunch, server.BaseAddress, dataDir))
             {
-                phone.WaitUntil(() => !File.Exists(first) && !File.Exists(second));
+                phone.WaitUntil(() => !File.Exists(first) && !File.Exists(second) && !File.Exists(third));
                 var sent = server.State.UsageLogs.Select(l => l.FileName).ToList();
                 Assert.Contains(Path.GetFileName(first), sent);
                 Assert.Contains(Path.GetFileName(second), sent);
