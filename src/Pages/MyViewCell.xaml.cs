@@ -21,6 +21,7 @@ public partial class MyViewCell : ViewCell
 
     private void AttachEvents()
     {
+        dishes.ItemSelected -= Dishes_ItemSelected;
         dishes.ItemSelected += Dishes_ItemSelected;
     }
 

@@ -21,6 +21,7 @@ namespace com.albedex.fendaria.Pages
 
         private void AttachEvents()
         {
+            dishes.ItemSelected -= Dishes_ItemSelected;
             dishes.ItemSelected += Dishes_ItemSelected;
         }
 

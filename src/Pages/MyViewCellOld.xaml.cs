@@ -28,6 +28,7 @@ namespace com.albedex.fendaria.Pages
         void AttachEvents()
         {
 
+            dishes.ItemSelected -= Dishes_ItemSelected;
             dishes.ItemSelected += Dishes_ItemSelected;
         }
 
@@ -61,6 +62,7 @@ namespace com.albedex.fendaria.Pages
 
             List<ServiceDetail> lst = dishes.ItemsSource as List<ServiceDetail>;
             var sel = itemSelected;
+            if (sel == null) return;
             sel.Selected = true;
 
             for (int i = 0; i < lst.Count; i++)

@@ -101,7 +101,17 @@ namespace com.albedex.fendaria.Pages
 
             if (string.IsNullOrWhiteSpace(query))
             {
-                primi.ItemsSource = DishesGroup;
+                primi.ItemsSource = selectedAllergeneButtons.Count == 0 ? DishesGroup : DishesGroup
+                    .Select(g => new DishGroup
+                    {
+                        Id = g.Id,
+                        Description = g.Description,
+                        Icon = g.Icon,
+                        Dishes = g.Dishes.Where(d => d.Allergens == null || !d.Allergens.Any(a => selectedAllergeneButtons.Any(b => ((Allergen)b.BindingContext).Id == a.Id))).ToList(),
+                        BookedDishes = g.BookedDishes
+                    })
+                    .Where(g => g.Dishes.Any())
+                    .ToList();
                 filterScroll.IsVisible = true;
 
                 if (selectedButton != null)
@@ -127,7 +137,8 @@ namespace com.albedex.fendaria.Pages
                     Dishes = g.Dishes
                         .Where(d =>
                         !string.IsNullOrWhiteSpace(d.piattoDesc) &&
-                        d.piattoDesc.ToLowerInvariant().Contains(query))
+                        d.piattoDesc.ToLowerInvariant().Contains(query) &&
+                        (d.Allergens == null || !d.Allergens.Any(a => selectedAllergeneButtons.Any(b => ((Allergen)b.BindingContext).Id == a.Id))))
                         .ToList()
                 })
                 .Where(g => g.Dishes.Any())

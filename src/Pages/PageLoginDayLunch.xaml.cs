@@ -225,6 +225,7 @@ namespace com.albedex.fendaria.Pages
                 if (isChangePlase && pLink.Descrizione == APPWorkSpace.UserConfig.Place)
                 {
                     Navigation.PopAsync();
+                    return;
                 }
                 lblNomeComune.Text = pLink.Descrizione;
                 btnCancel.IsVisible = true;

@@ -72,6 +72,7 @@ namespace com.albedex.fendaria.Pages
                 {
                     ColumnDefinitions = new ColumnDefinitionCollection(
                         new ColumnDefinition(GridLength.Auto),
+                        new ColumnDefinition(GridLength.Auto),
                         new ColumnDefinition(GridLength.Star))
                 };
                 Grid.SetRow(seatsGrid, 1);
@@ -100,16 +101,15 @@ namespace com.albedex.fendaria.Pages
 
                 var capacityLabel = new Label
                 {
-                    Margin = new Thickness(25, 0, 0, 0),
+                    Margin = new Thickness(5, 0, 0, 0),
                     FontSize = 14,
                     TextColor = Color.FromArgb("#374151"),
                     VerticalOptions = LayoutOptions.Center
                 };
                 capacityLabel.SetBinding(Label.TextProperty, new Binding("SelectedSupplyPoint.Capacita", stringFormat: "{0} posti"));
-                // Shares column 1 with the booked label and is placed after the booked text only
-                // by its 25-unit left margin, so with Capacita 40 the line reads "👥 12 / 40
+                // The column after the booked label, so with Capacita 40 the line reads "👥 12 / 40
                 // posti".
-                Grid.SetColumn(capacityLabel, 1);
+                Grid.SetColumn(capacityLabel, 2);
                 seatsGrid.Children.Add(capacityLabel);
 
                 grid.Children.Add(seatsGrid);

@@ -167,6 +167,7 @@ public partial class PageSupplyPointsDayLunch : ContentPage
                 .ToList();
             if (turniFiltrati == null || turniFiltrati.Count == 0)
             {
+                TurnoSelected = null;
                 if (pSupply.Menus.Count > 1)
                 {
                     panelMenu.IsVisible = true;

@@ -81,6 +81,7 @@ public partial class dialogSupplyPointNews : ContentPage
 
     void requestSetReadNews_OnComplete(object sender, EventArgs e)
     {
+        _newsSelected = News.FirstOrDefault(n => n.ID.ToString() == ((HTTPSetReadNews)sender).NewsID) ?? _newsSelected;
         _newsSelected.IsReaded = true;
         _newsSelected.ToRead = false;
         News.Remove(_newsSelected);

@@ -89,7 +89,7 @@ public partial class pageDashboardDayLunch : ContentPage
 
     private void RefreshBalance()
     {
-        if (APPWorkSpace.UserConfig.VirtualBadge.Active)
+        if (APPWorkSpace.UserConfig.Balance.Active)
         {
             lblBalance.Text = "Saldo: € " + APPWorkSpace.UserConfig.Balance.Balance.ToString("0.00");
         }
@@ -249,6 +249,8 @@ public partial class pageDashboardDayLunch : ContentPage
             UserEventType.user_action
         );
 
+        if (p.Date < pFirstDateOfMonth || p.Date > pLastDateOfMonth)
+            StartHttpGetMonthData();
         SetCalendar(p.Date);
         setStateNormalButtons();
         setVisibilityBookedButtons();

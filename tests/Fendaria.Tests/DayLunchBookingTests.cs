@@ -84,6 +84,13 @@ namespace Fendaria.Tests
             TapDay(phone, saturday);
             Assert.Equal(Colors.LightGreen, ServiceButton(phone, "Cena").BackgroundColor);
 
+            // a grey day of the next month brings that month with its bookings
+            var nextFirst = new DateTime(next.Year, next.Month, 1);
+            alfa.Bookings.Add(new StubServer.Booking { Guid = "g-next", User = "mario", Day = nextFirst.ToString("yyyyMMdd"), ServiceId = "1", SupplyPointId = 1, MenuId = 11 });
+            TapDay(phone, nextFirst);
+            phone.WaitUntil(() => CellColor(phone, nextFirst) == Colors.LightGreen);
+            phone.Do("tap btnPrevMonth");
+
             phone.Do("tap btnPrevMonth");
             var previous = today.AddMonths(-1);
             TapDay(phone, Cells(phone).Select(c => ((CalendarDayItem)c.BindingContext).Date).First(d => d.Month == previous.Month && d.DayOfWeek == DayOfWeek.Monday));
@@ -144,9 +151,12 @@ namespace Fendaria.Tests
         public async Task PlainMenuFullShiftShowsMessageAndGoesBackToSupplyPoints()
         {
             await using var server = await StubServer.ServerHost.StartAsync();
+            var alfa = server.State.Sites.First(s => s.Id == "alfa");
+            alfa.SupplyPoints[1].Services.Add(2);
             using var phone = LogIn(server, "Alfa", "mario", "mario123");
             phone.WaitUntil(() => ServiceButton(phone, "Cena") != null);
-            TapDay(phone, NextWeekday());
+            var day = NextWeekday();
+            TapDay(phone, day);
             Click(phone, ServiceButton(phone, "Cena"));
             phone.WaitFor("points 0:");
             phone.Do("pick points 0");
@@ -155,12 +165,21 @@ namespace Fendaria.Tests
             phone.WaitFor("Contorni");
             phone.Do("pick primi[0].dishes 0");
 
-            server.State.Sites.First(s => s.Id == "alfa").Shifts[0].SupplyPoints[0].Capacita = 0;
+            alfa.Shifts[0].SupplyPoints[0].Capacita = 0;
             phone.Do("tap btnBook");
             Assert.Equal("Non ci sono più posti disponibili per il turno selezionato", phone.LastAlert.Message);
             phone.Do("ok");
             phone.WaitUntil(() => phone.CurrentPage is PageSupplyPointsDayLunch);
             Assert.Empty(phone.Errors);
+
+            // a point with no shifts: the booking carries no shift of the point picked before
+            phone.WaitFor("points 1:");
+            phone.Do("pick points 1");
+            phone.WaitFor("Secondi");
+            phone.Do("pick primi[0].dishes 0");
+            phone.Do("tap btnBook");
+            Assert.Equal("Pasto prenotato", phone.LastAlert.Message);
+            Assert.Null(alfa.Bookings.Single(b => b.Day == day.ToString("yyyyMMdd") && b.ServiceId == "2").TurnoId);
         }
 
         /// <summary>Beta (detailed menu, shifts, news): calendar, next weekday, Pranzo, the supply point, the first shift.</summary>
@@ -198,8 +217,13 @@ namespace Fendaria.Tests
             Assert.Equal(Color.FromArgb("#262626"), courses[1].BackgroundColor);
 
             phone.Do("tap glutine.png");
-            var shown = phone.OnUi(() => ((List<DishGroup>)page.FindByName<ListView>("primi").ItemsSource).SelectMany(g => g.Dishes).Select(d => d.piattoID).ToList());
-            Assert.Equal(new[] { "402", "601" }, shown);
+            List<string> Shown() => phone.OnUi(() => ((List<DishGroup>)page.FindByName<ListView>("primi").ItemsSource).SelectMany(g => g.Dishes).Select(d => d.piattoID).ToList());
+            Assert.Equal(new[] { "402", "601" }, Shown());
+            // a search, and clearing it, keep the dishes with the chosen allergen out
+            phone.Do("type tbSearch a");
+            Assert.Equal(new[] { "402", "601" }, Shown());
+            phone.Do("type tbSearch ");
+            Assert.Equal(new[] { "402", "601" }, Shown());
             phone.Do("tap glutine.png");
 
             phone.Do("tap primi[0].dishes 0 0");

@@ -35,8 +35,8 @@ namespace com.albedex.comunicapp
         static byte[] DownloadFileFromUrl(string url)
         {
             WebRequest myHttpWebRequest = WebRequest.Create(url);
-            WebResponse myHttpWebResponse = myHttpWebRequest.GetResponse();
-            Stream responseStream = myHttpWebResponse.GetResponseStream();
+            using WebResponse myHttpWebResponse = myHttpWebRequest.GetResponse();
+            using Stream responseStream = myHttpWebResponse.GetResponseStream();
 
             return com.albedex.fendaria.Utils.ReadFully(responseStream, myHttpWebResponse.ContentLength);
         }
