@@ -122,7 +122,7 @@ namespace com.albedex.fendaria
 
         private void HttpGetCities_OnError(object? sender, EventArgs e)
         {
-            
+            this.DisplayAlert("Login fallito", "Non sono riuscito a caricare le informazioni richieste", "OK");
         }
 
         private void HttpGetCities_OnComplete(object? sender, EventArgs e)

@@ -42,6 +42,7 @@ public partial class PageChooseCity : ContentPage
 
     private void HttpGetCities_OnError(object? sender, EventArgs e)
     {
+        DisplayAlert("Errore caricamento", "Non sono riuscito a caricare le informazioni richieste", "OK");
     }
 
     private void HttpGetCities_OnComplete(object? sender, EventArgs e)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using com.albedex.fendaria.Core;
 using com.albedex.fendaria.Logs;
@@ -17,7 +18,7 @@ namespace com.albedex.fendaria.Pages
     {
         #region attributi e proprietà
 
-        private List<HomeMenuItem> pItems = new List<HomeMenuItem>();
+        private ObservableCollection<HomeMenuItem> pItems = new ObservableCollection<HomeMenuItem>();
 
         #endregion
 
@@ -125,7 +126,7 @@ namespace com.albedex.fendaria.Pages
 				return;
 			}
 
-			if (status == PermissionStatus.Unknown && DeviceInfo.Platform == DevicePlatform.iOS)
+			if (status == PermissionStatus.Denied && DeviceInfo.Platform == DevicePlatform.iOS)
 			{
 				return;
 			}
@@ -167,6 +168,7 @@ namespace com.albedex.fendaria.Pages
 		}
 		protected override void OnAppearing()
         {
+            APPWorkSpace.OnConfigLoaded -= APPWorkSpace_OnConfigLoaded;
             APPWorkSpace.OnConfigLoaded += APPWorkSpace_OnConfigLoaded;
 
             UpdateUI();

@@ -73,6 +73,7 @@ public partial class PageMyQRCode : ContentPage
         {
             //Visualizzo warning per non attivato
             panelAlertVirtualBadge.IsVisible = true;
+            qrCode.IsVisible = false;
 
         }
         else
@@ -80,6 +81,7 @@ public partial class PageMyQRCode : ContentPage
             //Genero automaticamente il QRCode
             qrCode.Value = UserConfig.VirtualBadge.Code;
             qrCode.IsVisible = true;
+            panelAlertVirtualBadge.IsVisible = false;
             eID.Text = UserConfig.VirtualBadge.Code;
         }
     }

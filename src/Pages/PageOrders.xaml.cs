@@ -55,7 +55,7 @@ public partial class PageOrders : ContentPage
 
     private void HttpGetOrders_OnError(object sender, EventArgs e) 
     {
-
+        DisplayAlert("Errore caricamento", "Non sono riuscito a caricare le informazioni richieste", "OK");
     }
 
     private void HttpGetOrders_OnComplete(object sender, EventArgs e) 

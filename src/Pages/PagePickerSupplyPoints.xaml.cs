@@ -107,6 +107,7 @@ public partial class PagePickerSupplyPoints : ContentPage
     }
     private void HttpGetSupplyPoints_OnError(object sender, EventArgs e)
     {
+        DisplayAlert("Errore caricamento", "Non sono riuscito a caricare le informazioni richieste", "OK");
     }
     #endregion
     #endregion

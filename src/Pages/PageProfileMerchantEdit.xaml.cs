@@ -17,8 +17,8 @@ using com.albedex.fendaria.Logs;
 public partial class PageProfileMerchantEdit : ContentPage
 {
     /// <summary>
-    /// Set once in the constructor. UpdateUI reads it and btnSave_Clicked writes and reads it, so
-    /// it must be non-null before Save is pressed.
+    /// Set once in the constructor. UpdateUI reads it and btnSave_Clicked writes and reads it; while
+    /// it is null (the profile had not loaded) Save reports the form as incomplete.
     /// </summary>
     MerchantItem pMerchantItem;
 
@@ -83,7 +83,8 @@ public partial class PageProfileMerchantEdit : ContentPage
 
         // IsNullOrEmpty rejects only null or "", so a field of spaces such as "  " passes. The
         // check runs before any write, so a rejected form leaves the item unchanged.
-        if (string.IsNullOrEmpty(lblNominativo.Text) ||
+        if (pMerchantItem == null ||
+            string.IsNullOrEmpty(lblNominativo.Text) ||
             string.IsNullOrEmpty(lblRagSociale.Text) ||
             string.IsNullOrEmpty(lblPIVA.Text) ||
             string.IsNullOrEmpty(lblCF.Text) ||
@@ -116,7 +117,8 @@ public partial class PageProfileMerchantEdit : ContentPage
         pMerchantItem.FatturazioneCAP = lblFattCAP.Text;
 
         // A new client is built per click and Execute is not awaited, so the outcome arrives only
-        // through OnComplete or OnError. Two taps send two requests.
+        // through OnComplete or OnError. Save stays disabled until then, so a second tap sends nothing.
+        btnSave.IsEnabled = false;
         HTTPGetProfileEsercenteSave httpClt = new HTTPGetProfileEsercenteSave();
         httpClt.OnComplete += HTTPGetProfileEsercenteSave_OnComplete;
         httpClt.OnError += HTTPGetProfileEsercenteSave_OnError;
@@ -143,11 +145,18 @@ public partial class PageProfileMerchantEdit : ContentPage
     /// </summary>
     private void HTTPGetProfileEsercenteSave_OnError(object? sender, EventArgs e)
     {
+        btnSave.IsEnabled = true;
         DisplayAlert("Salvataggio", "Non è stato possibile salvare i dati.", "Ok");
     }
 
     private void HTTPGetProfileEsercenteSave_OnComplete(object? sender, EventArgs e)
     {
+        // A reply whose result is not 0 (Result false) is a save the server refused.
+        if (((HTTPGetProfileEsercenteSave)sender).Result == false)
+        {
+            HTTPGetProfileEsercenteSave_OnError(sender, e);
+            return;
+        }
         Navigation.PopAsync();
     }
 

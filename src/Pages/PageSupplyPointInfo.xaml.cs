@@ -74,6 +74,8 @@ public partial class PageSupplyPointInfo : ContentPage
         // A place without a pin gets no map or navigate button.
         if(pSupplyPoint.MapPin != null)
         {
+            mainMap.CustomPins.Clear();
+            mainMap.Pins.Clear();
             mainMap.CustomPins.Add(pSupplyPoint.MapPin);
             mainMap.Pins.Add(pSupplyPoint.MapPin);
             // Centers the view on the pin with a 5 km radius.

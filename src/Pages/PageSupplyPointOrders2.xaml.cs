@@ -16,8 +16,8 @@ namespace com.albedex.fendaria.Pages;
 public partial class PageSupplyPointOrders2 : ContentPage, IPageDateRangeFilter, IPageSupplyPointFilter, IPageStateFilter
 {
  
-    private List<OrderItem> pOrders;
-    private List<OrderItem> pOrdersCalculated;
+    private List<OrderItem> pOrders = new List<OrderItem>();
+    private List<OrderItem> pOrdersCalculated = new List<OrderItem>();
     private OrderItem pSelectedOrder;
 
     private bool OrdersCalculetedTotals;
@@ -255,7 +255,7 @@ public partial class PageSupplyPointOrders2 : ContentPage, IPageDateRangeFilter,
 
                     if (pOrderTo.HasValue)
                     {
-                        if (string.IsNullOrEmpty(pOrder))
+                        if (!string.IsNullOrEmpty(pOrder))
                         {
                             pOrder += " ";
                         }

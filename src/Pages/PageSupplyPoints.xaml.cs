@@ -59,13 +59,16 @@ public partial class PageSupplyPoints : ContentPage
     {
         base.OnAppearing();
 
-        this.btnMap.BorderColor = Colors.White;
-        this.btnMap.BorderWidth = 1;
-        this.btnMap.BackgroundColor = Colors.Transparent;
+        if (this.mainMap.IsVisible) // The list mode keeps the buttons that BtnList_Clicked set.
+        {
+            this.btnMap.BorderColor = Colors.White;
+            this.btnMap.BorderWidth = 1;
+            this.btnMap.BackgroundColor = Colors.Transparent;
 
-        this.btnList.BorderWidth = 0;
-        this.btnList.BorderColor = Colors.Transparent;
-        this.btnList.BackgroundColor = Color.FromHex("#4F8C67");
+            this.btnList.BorderWidth = 0;
+            this.btnList.BorderColor = Colors.Transparent;
+            this.btnList.BackgroundColor = Color.FromHex("#4F8C67");
+        }
 
         if (this.mainMap.IsVisible) // If map is visible, then load supply points.
         {
@@ -166,6 +169,7 @@ public partial class PageSupplyPoints : ContentPage
     #region HTTP Requests Callbacks
     private void HttpGetSupplyPoints_OnError(object sender, EventArgs e)
     {
+        DisplayAlert("Errore caricamento", "Non sono riuscito a caricare le informazioni richieste", "OK");
         return;
     }
     private void HttpGetSupplyPoints_OnComplete(object sender, EventArgs e)

@@ -32,12 +32,31 @@ namespace Fendaria.Tests
             phone.Do("ok");
             phone.Do("type lblCF BNCGNI70A01F205Y");
             phone.Do("type lblRagSociale Bar Nuovo srl");
+            var profile = server.State.Nodes[0].Accounts.Single(a => a.Username == "esercente1");
+            var merchant = profile.Merchant;
+            profile.Merchant = null; // the server refuses the save: the page says so and stays
+            Assert.Contains("alert \"Salvataggio\"", phone.Do("tap btnSave"));
+            phone.Do("ok");
+            Assert.IsType<PageProfileMerchantEdit>(phone.CurrentPage);
+            profile.Merchant = merchant;
             phone.Do("tap btnSave");
 
             phone.WaitFor("txtRagSociale: \"Bar Nuovo srl\"");
             Assert.IsType<PageProfileMerchant>(phone.CurrentPage);
             var saved = server.State.Nodes[0].Accounts.Single(a => a.Username == "esercente1").Merchant;
             Assert.Equal(("Bar Nuovo srl", "BNCGNI70A01F205Y", "20121"), (saved.RagioneSociale, saved.CodiceFiscale, saved.CapFatturazione));
+
+            // no profile came back: Save with every field filled reports the form incomplete
+            profile.Merchant = null;
+            phone.Do("back");
+            phone.Do("menu");
+            phone.Do("pick lstMenu 0");
+            phone.Do("tap btnEdit");
+            foreach (var field in new[] { "lblNominativo", "lblRagSociale", "lblPIVA", "lblCF", "lblSedeIndirizzo", "lblSedeCitta",
+                "lblSedeProv", "lblSedeCAP", "lblFattIndirizzo", "lblFattCitta", "lblFattProv", "lblFattCAP" })
+                phone.Do($"type {field} X");
+            Assert.Contains("alert \"Informazioni incomplete\"", phone.Do("tap btnSave"));
+            Assert.Empty(phone.Errors);
         }
 
         [Fact]
@@ -123,6 +142,16 @@ namespace Fendaria.Tests
             phone.Do("tap btnSetNullAndClose");
             screen = phone.WaitFor("lblCounts: \"5\"");
             Assert.Contains("btnFilterDate: button \"<tutte le date>\"", screen);
+
+            // a first load that fails: the mode buttons still show the empty archive
+            phone.Do("back");
+            server.State.Tokens.Clear();
+            phone.Do("menu");
+            phone.Do("pick lstMenu 2");
+            phone.WaitUntil(() => phone.PendingAlert != null);
+            while (phone.PendingAlert != null) phone.Do("ok");
+            Assert.Contains("lblCountsCT: \"0\"", phone.Do("tap btnCalculatedTotals"));
+            Assert.Empty(phone.Errors);
         }
     }
 }
