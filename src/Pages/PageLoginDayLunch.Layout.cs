@@ -185,7 +185,7 @@ public partial class PageLoginDayLunch : ContentPage
         lstCities = new ListView
         {
             HasUnevenRows = true,
-            ItemTemplate = new DataTemplate(() => new ch().LoadDataTemplate())
+            ItemTemplate = new DataTemplate(() => new SiteRowTemplate().LoadDataTemplate())
         };
         citiesGrid.Children.Add(lstCities);
         lblNoCities = new Label
@@ -392,7 +392,7 @@ public partial class PageLoginDayLunch : ContentPage
         {
             Text = "Seleziona con quale spid accedere"
         });
-        lstMySpidInfo = new ListView { ItemTemplate = new DataTemplate(LoadDataTemplate) };
+        lstMySpidInfo = new ListView { ItemTemplate = new DataTemplate(LoadSpidRowTemplate) };
         spidStack.Children.Add(lstMySpidInfo);
         btnCancelSpid = new Button
         {

@@ -12,7 +12,7 @@ namespace com.albedex.fendaria.Pages;
 
 public partial class PageLoginDayLunch : ContentPage
 {
-    private sealed partial class ch
+    private sealed partial class SiteRowTemplate
     {
         internal object LoadDataTemplate()
         {

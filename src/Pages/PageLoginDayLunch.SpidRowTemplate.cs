@@ -3,7 +3,7 @@ namespace com.albedex.fendaria.Pages
 {
     public partial class PageLoginDayLunch : global::Microsoft.Maui.Controls.ContentPage
     {
-        private static object? LoadDataTemplate() {
+        private static object? LoadSpidRowTemplate() {
             var grid = new global::Microsoft.Maui.Controls.Grid();
             var cell = new global::Microsoft.Maui.Controls.ViewCell();
             grid.ColumnDefinitions.Add(new global::Microsoft.Maui.Controls.ColumnDefinition());

@@ -177,7 +177,7 @@ public partial class PageSupplyPointsDayLunch : Microsoft.Maui.Controls.ContentP
 		turni.SetValue(VisualElement.BackgroundColorProperty, Colors.White);
 		turni.SetValue(ListView.HasUnevenRowsProperty, true);
 		turni.SetValue(VisualElement.IsVisibleProperty, false);
-		var turniLoader = new di();
+		var turniLoader = new ShiftRowTemplate();
 		turniLoader.parentValues = new object[] { turniTemplate, turni, listGrid, listBorder, panelComune, panelCommon, rootGrid, this };
 		turniLoader.root = this;
 		turniTemplate.LoadTemplate = new Func<object>(turniLoader.LoadDataTemplate);
@@ -186,7 +186,7 @@ public partial class PageSupplyPointsDayLunch : Microsoft.Maui.Controls.ContentP
 
 		points.SetValue(ListView.HasUnevenRowsProperty, true);
 		points.SetValue(VisualElement.IsVisibleProperty, false);
-		var pointsLoader = new dj();
+		var pointsLoader = new SupplyPointRowTemplate();
 		pointsLoader.parentValues = new object[] { pointsTemplate, points, listGrid, listBorder, panelComune, panelCommon, rootGrid, this };
 		pointsLoader.root = this;
 		pointsTemplate.LoadTemplate = new Func<object>(pointsLoader.LoadDataTemplate);
@@ -242,7 +242,7 @@ public partial class PageSupplyPointsDayLunch : Microsoft.Maui.Controls.ContentP
 		menuListTitle.SetValue(View.VerticalOptionsProperty, LayoutOptions.Center);
 		menuListStack.Children.Add(menuListTitle);
 		lstMenus.SetValue(ListView.HasUnevenRowsProperty, true);
-		var menusLoader = new dk();
+		var menusLoader = new MenuRowTemplate();
 		menusLoader.parentValues = new object[] { menusTemplate, lstMenus, menuListStack, menuListGrid, scMenu, panelMenu, panelCommon, rootGrid, this };
 		menusLoader.root = this;
 		menusTemplate.LoadTemplate = new Func<object>(menusLoader.LoadDataTemplate);
@@ -270,7 +270,7 @@ public partial class PageSupplyPointsDayLunch : Microsoft.Maui.Controls.ContentP
 		primi.SetBinding(ListView.ItemsSourceProperty, new Binding("Dishes"));
 		primi.SetValue(ListView.SelectionModeProperty, ListViewSelectionMode.None);
 		primi.SetValue(ListView.SeparatorVisibilityProperty, SeparatorVisibility.None);
-		var dishesLoader = new dl();
+		var dishesLoader = new DishGroupRowTemplate();
 		dishesLoader.parentValues = new object[] { dishesTemplate, primi, menuStack, Menu, panelMenu, panelCommon, rootGrid, this };
 		dishesLoader.root = this;
 		dishesTemplate.LoadTemplate = new Func<object>(dishesLoader.LoadDataTemplate);

@@ -11,7 +11,7 @@ namespace com.albedex.fendaria.Pages;
 
 public partial class PageSupplyPointsDayLunch : ContentPage
 {
-    private sealed class dj
+    private sealed class SupplyPointRowTemplate
     {
         internal object[] parentValues;
         internal PageSupplyPointsDayLunch root;
@@ -71,7 +71,7 @@ public partial class PageSupplyPointsDayLunch : ContentPage
     }
 
     /// <summary>A row of the menu list: the menu's name and its description.</summary>
-    private sealed class dk
+    private sealed class MenuRowTemplate
     {
         internal object[] parentValues;
         internal PageSupplyPointsDayLunch root;
@@ -98,7 +98,7 @@ public partial class PageSupplyPointsDayLunch : ContentPage
     }
 
     /// <summary>A row of the dishes list: one course and its dishes, one of which can be chosen.</summary>
-    private sealed class dl
+    private sealed class DishGroupRowTemplate
     {
         internal object[] parentValues;
         internal PageSupplyPointsDayLunch root;

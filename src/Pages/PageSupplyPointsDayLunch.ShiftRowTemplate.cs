@@ -16,7 +16,7 @@ namespace com.albedex.fendaria.Pages
         /// <summary>
         /// Holds no state, so each call to LoadDataTemplate returns a new, independent cell.
         /// </summary>
-        private sealed class di
+        private sealed class ShiftRowTemplate
         {
             internal object[] parentValues;
             internal PageSupplyPointsDayLunch root;
