@@ -19,7 +19,7 @@ public partial class PageSupplyPointsDayLunch : ContentPage
     private List<SupplyPointDayLunch> _listPoints;
     private List<Turni> _listTurni;
     public SupplyPointDayLunch pSupply;
-    public List<DishGroup> s;
+    public List<DishGroup> dishGroups;
     public IdMenu pMenus;
     public MenuItemDayLunch pMenu;
     public Turni TurnoSelected {get; set;}
@@ -47,8 +47,7 @@ public partial class PageSupplyPointsDayLunch : ContentPage
     {
         if (turni.SelectedItem != null)
         {
-            Turni t = turni.SelectedItem as Turni;
-            TurnoSelected = t;
+            TurnoSelected = turni.SelectedItem as Turni;
             if(pSupply.Menus.Count > 1)
             {
                 panelMenu.IsVisible = true;
@@ -97,14 +96,14 @@ public partial class PageSupplyPointsDayLunch : ContentPage
     {
         HonestlyticsManager.RegisterEvent(nameof(PageSupplyPointsDayLunch), nameof(BtnBook_Clicked), UserEventType.user_action);
         List<string> list = new List<string>();
-        for (int i = 0; i < s.Count; i++)
+        for (int i = 0; i < dishGroups.Count; i++)
         {
-            for (int j = 0; j < s[i].Dishes.Count; j++)
+            for (int j = 0; j < dishGroups[i].Dishes.Count; j++)
             {
-                if (s[i].Dishes[j].Selected)
+                if (dishGroups[i].Dishes[j].Selected)
                 {
-                    if(s[i].Dishes[j].piattoDesc!= "Nulla")
-                        list.Add(s[i].Dishes[j].piattoID);
+                    if(dishGroups[i].Dishes[j].piattoDesc!= "Nulla")
+                        list.Add(dishGroups[i].Dishes[j].piattoID);
                 }
             }
         }
@@ -123,9 +122,8 @@ public partial class PageSupplyPointsDayLunch : ContentPage
         {
             httpsetBookingDayLunch.Note = this.Note.Text;
         }
-        HTTPSetBookingDayLunch bookhttp = httpsetBookingDayLunch;
-        bookhttp.OnComplete += Booking_OnComplete;
-        bookhttp.Execute();
+        httpsetBookingDayLunch.OnComplete += Booking_OnComplete;
+        httpsetBookingDayLunch.Execute();
     }
     private async void Booking_OnComplete(object sender, EventArgs e)
     {
@@ -207,20 +205,20 @@ public partial class PageSupplyPointsDayLunch : ContentPage
         Menu.IsVisible = true;
         btnBook.IsVisible = true;
         HTTPGetMenuDayLunch http = (HTTPGetMenuDayLunch)sender;
-        s = http.servicesDetails;
+        dishGroups = http.servicesDetails;
         pMenu = http.pMenuServices;
-        for (int i = 0; i < s.Count; i++)
+        for (int i = 0; i < dishGroups.Count; i++)
         {
             ServiceDetail serviceDetail = new ServiceDetail();
             serviceDetail.piattoDesc = "Nulla";
-            for(int z = 0; z< s[i].Dishes.Count;z++)
+            for(int z = 0; z< dishGroups[i].Dishes.Count;z++)
             {
-                serviceDetail.Description = s[i].Dishes[z].Description;
+                serviceDetail.Description = dishGroups[i].Dishes[z].Description;
                 break;
             }
-            s[i].Dishes.Add(serviceDetail);
+            dishGroups[i].Dishes.Add(serviceDetail);
         }
-        primi.ItemsSource = s;
+        primi.ItemsSource = dishGroups;
     }
 
     private void BtnAnnulla_Clicked(object sender, EventArgs e)
