@@ -117,16 +117,14 @@ public partial class pageDashboardDayLunch : ContentPage
 
     private void MergeCalendarInformations(CalendarDayItem p)
     {
-        List<DayBooked> _days = this.days;
-
         CalendarDayItem day = new CalendarDayItem();
-        for (int i = 0; i < _days.Count; i++)
+        for (int i = 0; i < days.Count; i++)
         {
-            day.Date = DateTime.ParseExact(_days[i].Day, "yyyyMMdd", CultureInfo.InvariantCulture);
+            day.Date = DateTime.ParseExact(days[i].Day, "yyyyMMdd", CultureInfo.InvariantCulture);
 
             if (p.Date.ToString("dd/MM/yyyy") == day.Date.ToString("dd/MM/yyyy"))
             {
-                p.Color = GetColor(_days[i]);
+                p.Color = GetColor(days[i]);
 
                 p.Reserved = true;
 
@@ -178,8 +176,8 @@ public partial class pageDashboardDayLunch : ContentPage
     private void setVisibilityBookedButtons()
     {
         if ((pDateSelected.Date.DayOfWeek == DayOfWeek.Saturday && APPWorkSpace.prenotaSabato == false &&
-           (int)pDateSelected.Date.DayOfWeek != 0) ||
-           ((int)pDateSelected.Date.DayOfWeek == 0 && APPWorkSpace.prenotaDomenica == false &&
+           pDateSelected.Date.DayOfWeek != DayOfWeek.Sunday) ||
+           (pDateSelected.Date.DayOfWeek == DayOfWeek.Sunday && APPWorkSpace.prenotaDomenica == false &&
            pDateSelected.Date.DayOfWeek != DayOfWeek.Saturday))
         {
             lblPrenota.IsVisible = false;
@@ -321,8 +319,8 @@ public partial class pageDashboardDayLunch : ContentPage
         GridBooking.Children.Clear();
 
         if ((pDateSelected.Date.DayOfWeek == DayOfWeek.Saturday && APPWorkSpace.prenotaSabato == false &&
-            (int)pDateSelected.Date.DayOfWeek != 0) ||
-            ((int)pDateSelected.Date.DayOfWeek == 0 && APPWorkSpace.prenotaDomenica == false &&
+            pDateSelected.Date.DayOfWeek != DayOfWeek.Sunday) ||
+            (pDateSelected.Date.DayOfWeek == DayOfWeek.Sunday && APPWorkSpace.prenotaDomenica == false &&
             pDateSelected.Date.DayOfWeek != DayOfWeek.Saturday))
         {
             lblPrenota.IsVisible = false;
@@ -663,11 +661,11 @@ public partial class pageDashboardDayLunch : ContentPage
                 var service = APPWorkSpace.UserConfig.Services.Where(c => c.ID.ToString() == myId).First();
                 HonestlyticsManager.RegisterEvent(nameof(pageDashboardDayLunch), $"btn_service" + myId, UserEventType.user_action);
 
-                string reserevd = null;
+                string reserved = null;
                 if (this.pDateSelected.ReservedIDs != null)
-                    reserevd = this.pDateSelected.ReservedIDs.Where(c => c == service.ID.ToString()).FirstOrDefault();
+                    reserved = this.pDateSelected.ReservedIDs.Where(c => c == service.ID.ToString()).FirstOrDefault();
 
-                if (reserevd != null)
+                if (reserved != null)
                 {
                     this.Navigation.PushAsync(new PageBookingDetailDayLunch(getDayBooked(service.ID.ToString()), service.Description.ToUpper()));
                 }
@@ -767,11 +765,11 @@ public partial class pageDashboardDayLunch : ContentPage
         for (int i = 0; i < this.pCalendarDaysFlat.Count; i++)
         {
             if (this.pCalendarDaysFlat[i].Date.DayOfWeek == DayOfWeek.Saturday && APPWorkSpace.prenotaSabato == false &&
-                (int)this.pCalendarDaysFlat[i].Date.DayOfWeek != 0)
+                this.pCalendarDaysFlat[i].Date.DayOfWeek != DayOfWeek.Sunday)
             {
                 lstCalendarCells[i].Tapped -= cell_Tapped;
             }
-            else if ((int)this.pCalendarDaysFlat[i].Date.DayOfWeek == 0 && APPWorkSpace.prenotaDomenica == false &&
+            else if (this.pCalendarDaysFlat[i].Date.DayOfWeek == DayOfWeek.Sunday && APPWorkSpace.prenotaDomenica == false &&
                      this.pCalendarDaysFlat[i].Date.DayOfWeek != DayOfWeek.Saturday)
             {
                 lstCalendarCells[i].Tapped -= cell_Tapped;
