@@ -645,7 +645,7 @@ public partial class pageDashboardDayLunch : ContentPage
     {
         DLChangePasswordDataContext DataContext = new();
         DataContext.Email = APPWorkSpace.UserConfig.Code;
-        DataContext.ForceChangePassoword = true;
+        DataContext.ForceChangePassword = true;
 
         Navigation.PushAsync(new DLChangePassword(DataContext), true);
     }

@@ -23,7 +23,7 @@ namespace com.albedex.fendaria.Pages.PasswordOptionsDayLunch
                 return;
             }
 
-            if (pItem.ForceChangePassoword)
+            if (pItem.ForceChangePassword)
             {
                 lblTitle.Text = "Cambio password obbligatorio";
 
@@ -46,7 +46,7 @@ namespace com.albedex.fendaria.Pages.PasswordOptionsDayLunch
 
         private void btnBack_Clicked(object sender, EventArgs e)
         {
-            if (pItem.ForceChangePassoword)
+            if (pItem.ForceChangePassword)
             {
                 DisplayAlert("Attenzione", "Sei sicuro di voler uscire?", "Si", "No").ContinueWith(task =>
                 {

@@ -28,7 +28,7 @@ namespace com.albedex.fendaria.Pages.PasswordOptionsDayLunch
         /// <summary>
         /// Indica se la pagina di Change Password deve forzare l'obbligatorietà
         /// </summary>
-        public bool ForceChangePassoword
+        public bool ForceChangePassword
         {
             // Defaults to false and is not linked to FromLogin.
             get;
