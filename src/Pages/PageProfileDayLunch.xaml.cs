@@ -16,10 +16,10 @@ namespace com.albedex.fendaria.Pages
         {
             InitializeComponent();
             // Must follow InitializeComponent, since the named buttons exist only after it runs.
-            this.AttachsEvent();
+            this.AttachEvents();
         }
 
-        private void AttachsEvent()
+        private void AttachEvents()
         {
             btnBack.Clicked += BtnBack_Clicked;
             btnChangePassword.Clicked += BtnChangePassword_Clicked;
