@@ -10,15 +10,15 @@ namespace com.albedex.fendaria.Pages;
 
 public partial class PageBookingDetailDayLunch : ContentPage
 {
-    DayBooked days;
+    DayBooked day;
     string description;
     private float pBrightness;
 
-    public PageBookingDetailDayLunch(DayBooked days, string description)
+    public PageBookingDetailDayLunch(DayBooked day, string description)
 	{
 		InitializeComponent();
 		AttachEvents();
-		this.days = days;
+		this.day = day;
 		this.description = description;
 	}
 
@@ -35,7 +35,7 @@ public partial class PageBookingDetailDayLunch : ContentPage
     private void squareQrCode_tap_Tapped(object sender, EventArgs e)
     {
         HonestlyticsManager.RegisterEvent("PageBookingDetailDayLunch", "squareQrCode_tap_Tapped", Logs.Entities.UserEventType.user_action);
-        Navigation.PushModalAsync(new PageBookingDetailDayLunchQrCode(days));
+        Navigation.PushModalAsync(new PageBookingDetailDayLunchQrCode(day));
     }
 
     private async void btnCancel_Clicked(object sender, EventArgs e)
@@ -44,8 +44,8 @@ public partial class PageBookingDetailDayLunch : ContentPage
 
         if (await DisplayAlert("", $"Vuoi davvero disdire questa prenotazione?", "SI", "NO"))
         {
-            HTTPCancelBookingDayLunch http = new HTTPCancelBookingDayLunch() { Guid = days.Guid };
-            http.OnComplete += HttpCancelBookingDayLunch_OnComplete; ;
+            HTTPCancelBookingDayLunch http = new HTTPCancelBookingDayLunch() { Guid = day.Guid };
+            http.OnComplete += HttpCancelBookingDayLunch_OnComplete;
             http.Execute();
         }
     }
@@ -84,38 +84,37 @@ public partial class PageBookingDetailDayLunch : ContentPage
         {
             var brightnessService = DependencyService.Get<IBrightnessService>();
             pBrightness = brightnessService.GetBrightness();
-            DependencyService.Get<IBrightnessService>().SetBrightness((float)0.9);
+            DependencyService.Get<IBrightnessService>().SetBrightness(0.9f);
         }
         catch (Exception)
         {
         }
 
-        lblTitle.Text = string.Format("Menù del giorno {0}", DateTime.ParseExact(days.Day, "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture).ToString("dd/MM/yyyy"));
-        var desStr = this.description;
-        lblInfo.Text = "Pasto: " + desStr + " - Punto d'erogazione: " + days.SupplyPointDescription;
+        lblTitle.Text = string.Format("Menù del giorno {0}", DateTime.ParseExact(day.Day, "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture).ToString("dd/MM/yyyy"));
+        lblInfo.Text = "Pasto: " + this.description + " - Punto d'erogazione: " + day.SupplyPointDescription;
         if (APPWorkSpace.disableBookingQRCode)
             qrCode.IsVisible = false;
         else
         {
-            qrCode.Value = days.Guid;
+            qrCode.Value = day.Guid;
             qrCode.IsVisible = true;
         }
 
         GetMenu();
 
-        if (string.IsNullOrEmpty(days.Note))
+        if (string.IsNullOrEmpty(day.Note))
             Note.Text = "Nessuna nota segnalata";
         else
-            Note.Text = days.Note;
+            Note.Text = day.Note;
     }
 
     private void GetMenu()
     {
         HTTPGetMenuDayLunch http = new HTTPGetMenuDayLunch()
         {
-            date = DateTime.ParseExact(days.Day, "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture),
-            id = days.IdMenu,
-            services = days.serviceId
+            date = DateTime.ParseExact(day.Day, "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture),
+            id = day.IdMenu,
+            services = day.serviceId
         };
         http.OnComplete += Menu_OnComplete;
         http.Execute();

@@ -24,10 +24,10 @@ public partial class PageBookingDetailDayLunchQrCode : ContentPage
 	float pBrightness;
 	TapGestureRecognizer squareGrid_tap = new TapGestureRecognizer();
 
-	public PageBookingDetailDayLunchQrCode(DayBooked days)
+	public PageBookingDetailDayLunchQrCode(DayBooked day)
 	{
 		InitializeComponent();
-        day = days;
+        this.day = day;
 
 		AttachEvents();
 	}
@@ -47,8 +47,8 @@ public partial class PageBookingDetailDayLunchQrCode : ContentPage
     protected override void OnAppearing()
 	{
 		base.OnAppearing();
-        IBrightnessService sier = DependencyService.Get<IBrightnessService>();
-		pBrightness = sier.GetBrightness();
+        IBrightnessService brightnessService = DependencyService.Get<IBrightnessService>();
+		pBrightness = brightnessService.GetBrightness();
 		DependencyService.Get<IBrightnessService>().SetBrightness(0.90f);
         // The generator starts hidden with a "-1" value, so it only appears once the real Guid is
         // set.
