@@ -171,20 +171,20 @@ namespace com.albedex.fendaria.Pages
 
         private async void Booking_OnComplete(object sender, EventArgs e)
         {
-            HTTPSetBookingDayLunch service = (HTTPSetBookingDayLunch)sender;
+            HTTPSetBookingDayLunch request = (HTTPSetBookingDayLunch)sender;
 
-            if (service.booking.Code)
+            if (request.booking.Code)
             {
                 await DisplayAlert("AVVISO", "Pasto prenotato", "Ok");
                 Navigation.PopToRootAsync();
             }
-            else if (service.booking.MessageShowError != null)
+            else if (request.booking.MessageShowError != null)
             {
-                await Navigation.PushModalAsync(new dialogShowErrorSetBooking(service.booking.MessageShowError));
+                await Navigation.PushModalAsync(new dialogShowErrorSetBooking(request.booking.MessageShowError));
             }
             else
             {
-                await DisplayAlert("AVVISO", service.booking.MessageShow, "Ok");
+                await DisplayAlert("AVVISO", request.booking.MessageShow, "Ok");
             }
         }
 
@@ -198,22 +198,22 @@ namespace com.albedex.fendaria.Pages
 
         private void StartHTTPMenu(IdMenu pMenus)
         {
-            HTTPGetMenuDayLunch service = new HTTPGetMenuDayLunch();
-            service.id = pMenus.IDMenu.ToString();
-            service.date = date;
-            service.services = this.service;
-            service.FullDetail = true;
-            service.OnComplete += Menu_OnComplete;
-            service.Execute();
+            HTTPGetMenuDayLunch request = new HTTPGetMenuDayLunch();
+            request.id = pMenus.IDMenu.ToString();
+            request.date = date;
+            request.services = this.service;
+            request.FullDetail = true;
+            request.OnComplete += Menu_OnComplete;
+            request.Execute();
         }
 
         private async void Menu_OnComplete(object sender, EventArgs e)
         {
             btnBook.IsVisible = true;
 
-            HTTPGetMenuDayLunch service = (HTTPGetMenuDayLunch)sender;
-            this.DishesGroup = service.servicesDetails;
-            pMenu = service.pMenuServices;
+            HTTPGetMenuDayLunch request = (HTTPGetMenuDayLunch)sender;
+            this.DishesGroup = request.servicesDetails;
+            pMenu = request.pMenuServices;
 
             DishesGroupFilter = DishesGroup
                 .Select(d => new DishGroupFilter
@@ -249,7 +249,7 @@ namespace com.albedex.fendaria.Pages
             foreach (var allergene in allAllergens)
             {
                 bool isSelected = false;
-                int Padding = 10;
+                int cornerRadius = 10;
 
                 var btn = new Button
                 {
@@ -257,7 +257,7 @@ namespace com.albedex.fendaria.Pages
                     BackgroundColor = isSelected ? Color.FromArgb("#ff6437") : Color.FromArgb("#E0E0E0"),
                     BindingContext = allergene,
                     FontAttributes = isSelected ? FontAttributes.Bold : FontAttributes.None,
-                    CornerRadius = Padding,
+                    CornerRadius = cornerRadius,
                     BorderWidth = 0,
                     Padding = 4,
                 };
@@ -340,10 +340,10 @@ namespace com.albedex.fendaria.Pages
             {
                 bool isSelected = false;
 
-                int Padding = 25;
+                int cornerRadius = 25;
                 if (DeviceInfo.Current.Platform == DevicePlatform.iOS)
                 {
-                    Padding = 15;
+                    cornerRadius = 15;
                 }
 
                 var button = new Button
@@ -352,7 +352,7 @@ namespace com.albedex.fendaria.Pages
                     BackgroundColor = isSelected ? Color.FromArgb("#262626") : Colors.Transparent,
                     TextColor = isSelected ? Colors.White : Color.FromArgb("#262626"),
                     FontAttributes = isSelected ? FontAttributes.Bold : FontAttributes.None,
-                    CornerRadius = Padding,
+                    CornerRadius = cornerRadius,
                     BorderWidth = 0
                 };
 
