@@ -17,16 +17,16 @@ public partial class PageLoginDayLunch : ContentPage
         internal object LoadDataTemplate()
         {
             // Star width takes all space the 50-unit second column leaves.
-            ColumnDefinition item = new ColumnDefinition
+            ColumnDefinition descriptionColumn = new ColumnDefinition
             {
                 Width = GridLength.Star
             };
-            ColumnDefinition item2 = new ColumnDefinition
+            ColumnDefinition arrowColumn = new ColumnDefinition
             {
                 Width = new GridLength(50.0, GridUnitType.Absolute)
             };
             // Text color is a dark gray, each channel 0.1254902, about 32 of 255.
-            Label item3 = new Label
+            Label descriptionLabel = new Label
             {
                 FontAttributes = FontAttributes.Bold,
                 FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label)),
@@ -36,14 +36,14 @@ public partial class PageLoginDayLunch : ContentPage
                 VerticalOptions = LayoutOptions.Center
             };
             // The path resolves against the cell's binding context, the row's item.
-            item3.SetBinding(Label.TextProperty, new Binding("Descrizione"));
-            StackLayout item4 = new StackLayout
+            descriptionLabel.SetBinding(Label.TextProperty, new Binding("Descrizione"));
+            StackLayout descriptionStack = new StackLayout
             {
-                Children = { item3 }
+                Children = { descriptionLabel }
             };
-            Grid.SetColumn(item4, 0);
+            Grid.SetColumn(descriptionStack, 0);
             // A 36-unit image leaves 14 spare units in the 50-unit column, split by centering.
-            Image item5 = new Image
+            Image arrowImage = new Image
             {
                 HeightRequest = 36.0,
                 HorizontalOptions = LayoutOptions.Center,
@@ -51,28 +51,27 @@ public partial class PageLoginDayLunch : ContentPage
                 VerticalOptions = LayoutOptions.Start,
                 WidthRequest = 36.0
             };
-            Grid.SetColumn(item5, 1);
-            Grid item6 = new Grid
+            Grid.SetColumn(arrowImage, 1);
+            Grid card = new Grid
             {
                 Margin = new Thickness(10.0, 5.0, 10.0, 5.0),
                 BackgroundColor = Colors.White,
-                ColumnDefinitions = { item, item2 },
-                Children = { item4, item5 }
+                ColumnDefinitions = { descriptionColumn, arrowColumn },
+                Children = { descriptionStack, arrowImage }
             };
             // Zero stroke draws no outline; the Border only adds 4 units of padding around the
             // card.
-            Border item7 = new Border
+            Border border = new Border
             {
                 Padding = new Thickness(4.0),
                 StrokeThickness = 0.0,
-                Content = item6
+                Content = card
             };
             // Each call creates new views, so rows never share controls.
-            ViewCell result = new ViewCell
+            return new ViewCell
             {
-                View = item7
+                View = border
             };
-            return result;
         }
     }
 }

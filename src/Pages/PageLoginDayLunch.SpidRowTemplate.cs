@@ -17,7 +17,7 @@ namespace com.albedex.fendaria.Pages
             {
                 var label = new global::Microsoft.Maui.Controls.Label();
                 label.SetValue(global::Microsoft.Maui.Controls.Grid.ColumnProperty, 1);
-                label.SetValue(global::Microsoft.Maui.Controls.Label.FontSizeProperty, global::Microsoft.Maui.Controls.Device.GetNamedSize(global::Microsoft.Maui.Controls.NamedSize.Medium, ((object)label).GetType()));
+                label.SetValue(global::Microsoft.Maui.Controls.Label.FontSizeProperty, global::Microsoft.Maui.Controls.Device.GetNamedSize(global::Microsoft.Maui.Controls.NamedSize.Medium, label.GetType()));
                 label.SetBinding(global::Microsoft.Maui.Controls.Label.TextProperty, new global::Microsoft.Maui.Controls.Binding("Name"));
                 label.SetValue(global::Microsoft.Maui.Controls.View.VerticalOptionsProperty, global::Microsoft.Maui.Controls.LayoutOptions.Center);
                 grid.Children.Add(label);
