@@ -64,9 +64,7 @@ public partial class PageSupplyPointsDayLunch : ContentPage
             };
 
             // The row is returned as object, but it is a ViewCell.
-            ViewCell result = new ViewCell();
-            result.View = border;
-            return result;
+            return new ViewCell { View = border };
         }
     }
 

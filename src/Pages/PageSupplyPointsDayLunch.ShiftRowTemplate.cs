@@ -142,11 +142,10 @@ namespace com.albedex.fendaria.Pages
 
                 grid.Children.Add(statusBorder);
 
-                var cell = new ViewCell
+                return new ViewCell
                 {
                     View = grid
                 };
-                return cell;
             }
         }
     }
