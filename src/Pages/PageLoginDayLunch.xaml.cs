@@ -18,7 +18,7 @@ namespace com.albedex.fendaria.Pages
         public Link pLink;
         private UserCredential userLog;
         private bool isLogged;
-        public bool isChangePlase;
+        public bool isChangePlace;
 
         private string userid { get; set; }
 
@@ -28,7 +28,7 @@ namespace com.albedex.fendaria.Pages
         {
             InitializeComponent();
             AttachEvents();
-            isChangePlase = isChangePlace;
+            this.isChangePlace = isChangePlace;
             if (isChangePlace)
             {
                 panelCommon.IsVisible = true;
@@ -41,7 +41,7 @@ namespace com.albedex.fendaria.Pages
         {
             base.OnAppearing();
             List<UserCredential> credentials = await App.Database.getUserConfig();
-            if (credentials.Count == 0 || isChangePlase)
+            if (credentials.Count == 0 || isChangePlace)
             {
                 panelCommon.IsVisible = true;
                 HTTPGetLink getLink = new HTTPGetLink();
@@ -98,7 +98,7 @@ namespace com.albedex.fendaria.Pages
         private void btnLogin_Clicked(object sender, EventArgs e)
         {
             HonestlyticsManager.RegisterEvent("PageLoginDayLunch", "btnLogin_Clicked", UserEventType.user_action);
-            if (isChangePlase)
+            if (isChangePlace)
             {
                 APPWorkSpace.Logout();
             }
@@ -199,7 +199,7 @@ namespace com.albedex.fendaria.Pages
         private void btnAnnulla_Clicked(object sender, EventArgs e)
         {
             HonestlyticsManager.RegisterEvent("PageLoginDayLunch", "btnAnnulla_Clicked", UserEventType.user_action);
-            if (isChangePlase)
+            if (isChangePlace)
             {
                 Navigation.PopAsync();
                 return;
@@ -222,7 +222,7 @@ namespace com.albedex.fendaria.Pages
             if (lstCities.SelectedItem != null)
             {
                 pLink = (Link)lstCities.SelectedItem;
-                if (isChangePlase && pLink.Descrizione == APPWorkSpace.UserConfig.Place)
+                if (isChangePlace && pLink.Descrizione == APPWorkSpace.UserConfig.Place)
                 {
                     Navigation.PopAsync();
                     return;
