@@ -100,9 +100,7 @@ public partial class NewsDetailPage : ContentPage
         }
         string html = System.Web.HttpUtility.HtmlDecode(SelectedNews.HtmlText.Replace("target='_blank'",""));
 
-        string htmlStyle = "";
-
-        htmlStyle = @"
+        string htmlStyle = @"
 <!DOCTYPE html>
 <html>
 <head>

@@ -35,7 +35,6 @@ public partial class pageServicesDayLunch : ContentPage
     protected override void OnAppearing()
     {
         base.OnAppearing();
-        var services = APPWorkSpace.UserConfig.Services;
-        this.lstServices.ItemsSource = services;
+        this.lstServices.ItemsSource = APPWorkSpace.UserConfig.Services;
     }
 }
