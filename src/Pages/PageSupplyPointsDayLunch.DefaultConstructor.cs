@@ -1,5 +1,5 @@
 /*
- * Code-behind for the supply page: the constructor only loads the XAML order list, and no
+ * Code-behind for the supply page: the constructor only builds the page's layout, and no
  * BindingContext is assigned here.
  */
 using com.albedex.fendaria.Pages.PasswordOptionsDayLunch;

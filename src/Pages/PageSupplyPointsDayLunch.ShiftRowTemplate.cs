@@ -1,5 +1,5 @@
 /*
- * Builds, in code rather than XAML, the look of one row in the supply point list: a bold name, a
+ * Builds, in code rather than XAML, the look of one row in the shift list: a bold name, a
  * line with booked places over capacity, and a rounded status badge on the right. Each call
  * creates a new two-row, two-column grid and wraps it in a ViewCell, so every row gets its own
  * controls. Bindings to the row's item fill all of them.
