@@ -37,8 +37,7 @@ namespace com.albedex.fendaria.Pages.PasswordOptionsDayLunch
 		{
 			// The text goes out unchecked, so it can be empty or null.
 			var email = eUsername.Text;
-			HTTP.DayLunch.HTTPDLForgotPassword request_forgotpassword;
-			request_forgotpassword = new HTTP.DayLunch.HTTPDLForgotPassword
+			HTTPDLForgotPassword request_forgotpassword = new HTTPDLForgotPassword
 			{
 				Email = email,
 			};
