@@ -122,10 +122,10 @@ public partial class PageDishesDayLunch : ContentPage
                 var navigationStack =
                                     Navigation.NavigationStack.ToList();
 
-                var pageToRemove1 =
+                var dishesPage =
                     navigationStack.OfType<PageDishesDayLunch>().FirstOrDefault();
 
-                Navigation.RemovePage(pageToRemove1);
+                Navigation.RemovePage(dishesPage);
             }
         }
     }

@@ -99,10 +99,10 @@ public partial class PageDishesDayLunchNewBasket : ContentPage
                 {
                     var navigationStack = Navigation.NavigationStack.ToList();
 
-                    PageDishesDayLunchNew p = navigationStack.OfType<PageDishesDayLunchNew>().FirstOrDefault();
+                    PageDishesDayLunchNew dishesPage = navigationStack.OfType<PageDishesDayLunchNew>().FirstOrDefault();
                     PageDishesDayLunchNewBasket pBasket = navigationStack.OfType<PageDishesDayLunchNewBasket>().FirstOrDefault();
 
-                    Navigation.RemovePage(p);
+                    Navigation.RemovePage(dishesPage);
                     Navigation.RemovePage(pBasket);
                 }
             }
