@@ -104,7 +104,7 @@ public partial class PageSupplyPointOrders2 : ContentPage, com.albedex.fendaria.
             img0.SetValue(Microsoft.Maui.Controls.View.VerticalOptionsProperty, Microsoft.Maui.Controls.LayoutOptions.Start);
             
             img0.SetValue(Microsoft.Maui.Controls.VisualElement.WidthRequestProperty, 36d);
-            ((Microsoft.Maui.Controls.Layout)grid0).Children.Add(img0);
+            grid0.Children.Add(img0);
             
             // The text goes in the star column, so it takes whatever width the two fixed 70-wide
             // columns leave.
@@ -125,8 +125,8 @@ public partial class PageSupplyPointOrders2 : ContentPage, com.albedex.fendaria.
             lbl0.SetValue(Microsoft.Maui.Controls.Label.TextColorProperty, new Microsoft.Maui.Graphics.Color(0.1254902f, 0.1254902f, 0.1254902f, 1f));
             
             lbl0.SetValue(Microsoft.Maui.Controls.Label.VerticalTextAlignmentProperty, Microsoft.Maui.TextAlignment.Center);
-            ((Microsoft.Maui.Controls.Layout)sl0).Children.Add(lbl0);
-            ((Microsoft.Maui.Controls.Layout)grid0).Children.Add(sl0);
+            sl0.Children.Add(lbl0);
+            grid0.Children.Add(sl0);
             
             // Column 2 holds the order value, centred within its fixed width of 70.
             sl1.SetValue(Microsoft.Maui.Controls.Grid.ColumnProperty, 2);
@@ -150,8 +150,8 @@ public partial class PageSupplyPointOrders2 : ContentPage, com.albedex.fendaria.
             lbl1.SetValue(Microsoft.Maui.Controls.Label.TextColorProperty, new Microsoft.Maui.Graphics.Color(0.1882353f, 0.47058824f, 0.29803923f, 1f));
             
             lbl1.SetValue(Microsoft.Maui.Controls.View.VerticalOptionsProperty, Microsoft.Maui.Controls.LayoutOptions.Center);
-            ((Microsoft.Maui.Controls.Layout)sl1).Children.Add(lbl1);
-            ((Microsoft.Maui.Controls.Layout)grid0).Children.Add(sl1);
+            sl1.Children.Add(lbl1);
+            grid0.Children.Add(sl1);
             
             // Column 3 holds the total quantity and is styled the same way as the value column, so
             // the two numbers line up as a pair.
@@ -174,8 +174,8 @@ public partial class PageSupplyPointOrders2 : ContentPage, com.albedex.fendaria.
             lbl2.SetValue(Microsoft.Maui.Controls.Label.TextColorProperty, new Microsoft.Maui.Graphics.Color(0.1882353f, 0.47058824f, 0.29803923f, 1f));
             
             lbl2.SetValue(Microsoft.Maui.Controls.View.VerticalOptionsProperty, Microsoft.Maui.Controls.LayoutOptions.Center);
-            ((Microsoft.Maui.Controls.Layout)sl2).Children.Add(lbl2);
-            ((Microsoft.Maui.Controls.Layout)grid0).Children.Add(sl2);
+            sl2.Children.Add(lbl2);
+            grid0.Children.Add(sl2);
             
             // The grid becomes the frame's only content, and only after all of its children have
             // been added.
