@@ -10,10 +10,7 @@ using com.albedex.fendaria.Controls;
 using com.albedex.fendaria.Services;
 namespace com.albedex.fendaria.Pages;
 
-/// <summary>
-/// Interaction logic for PageSupplyPointOrders2.xaml
-/// </summary>
-public partial class PageSupplyPointOrders2 : ContentPage, com.albedex.fendaria.Controls.IPageDateRangeFilter, com.albedex.fendaria.Controls.IPageSupplyPointFilter, com.albedex.fendaria.Controls.IPageStateFilter
+public partial class PageSupplyPointOrders2 : ContentPage, IPageDateRangeFilter, IPageSupplyPointFilter, IPageStateFilter
 {
     private sealed partial class OrderRowTemplate
     {
