@@ -10,7 +10,6 @@ using System.Linq;
 using System.Net.Http;
 using System.Net.Security;
 using Newtonsoft.Json;
-using Microsoft.Maui.Controls;
 using System.Diagnostics;
 using Application = Microsoft.Maui.Controls.Application;
 using Button = Microsoft.Maui.Controls.Button;
