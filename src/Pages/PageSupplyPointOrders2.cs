@@ -226,7 +226,7 @@ public partial class PageSupplyPointOrders2 : ContentPage, IPageDateRangeFilter,
             }
             else
             {
-                string pOrder = "";
+                string dateFilterText = "";
 
                 if (pOrderFrom.HasValue && pOrderTo.HasValue)
                 {
@@ -234,37 +234,37 @@ public partial class PageSupplyPointOrders2 : ContentPage, IPageDateRangeFilter,
                     {
                         if (pOrderFrom == DateTime.Today)
                         {
-                            pOrder += "Oggi";
+                            dateFilterText += "Oggi";
                         }
                         else
                         {
-                            pOrder += pOrderFrom.Value.ToString("dd/MM/yyyy");
+                            dateFilterText += pOrderFrom.Value.ToString("dd/MM/yyyy");
                         }
                     }
                     else
                     {
-                        pOrder += pOrderFrom.Value.ToString("dd/MM") + " - " + pOrderTo.Value.ToString("dd/MM");
+                        dateFilterText += pOrderFrom.Value.ToString("dd/MM") + " - " + pOrderTo.Value.ToString("dd/MM");
                     }
                 }
                 else
                 {
                     if (pOrderFrom.HasValue)
                     {
-                        pOrder += "Dal:" + pOrderFrom.Value.ToString("dd/MM");
+                        dateFilterText += "Dal:" + pOrderFrom.Value.ToString("dd/MM");
                     }
 
                     if (pOrderTo.HasValue)
                     {
-                        if (!string.IsNullOrEmpty(pOrder))
+                        if (!string.IsNullOrEmpty(dateFilterText))
                         {
-                            pOrder += " ";
+                            dateFilterText += " ";
                         }
 
-                        pOrder += "Al:" + pOrderTo.Value.ToString("dd/MM");
+                        dateFilterText += "Al:" + pOrderTo.Value.ToString("dd/MM");
                     }
                 }
 
-                btnFilterDate.Text = pOrder;
+                btnFilterDate.Text = dateFilterText;
             }
 
             if (pSupplyPoint == null)
