@@ -185,7 +185,7 @@ public partial class PageSupplyPointOrders2 : ContentPage, IPageDateRangeFilter,
         States.Add(new OrderState() { DisplayName = "TUTTI" });
         foreach (var item in dicStates.Values)
         {
-            States.Add(new OrderState() { DisplayName = item.ToString() });
+            States.Add(new OrderState() { DisplayName = item });
         }
         CompattaOrdini();
         UpdateUI();
