@@ -83,9 +83,9 @@ public partial class PageChooseCity : ContentPage
         http.OnError += HttpLogin_OnError;
         http.OnComplete += HttpLogin_OnComplete;
         // Credentials come from LoginData rather than user input, so the page never asks for them.
-        var l = LoginData.GetLoginData();
-        http.Username = l.Username;
-        http.Password = l.Password;
+        var loginData = LoginData.GetLoginData();
+        http.Username = loginData.Username;
+        http.Password = loginData.Password;
         http.Execute();
     }
     private void HttpLogin_OnComplete(object? sender, EventArgs e)
