@@ -210,7 +210,7 @@ namespace com.albedex.fendaria.Pages
 
             if (APPWorkSpace.Login == "EASY_LUNCH")
             {
-                string strUSERNAME_DIRIGENTE = "Ente_Dirigente";
+                string roleDirigente = "Ente_Dirigente";
 
 				lblFullName.Text = APPWorkSpace.UserConfig.Profile.Name + " " + APPWorkSpace.UserConfig.Profile.Surname;
 
@@ -226,7 +226,7 @@ namespace com.albedex.fendaria.Pages
                     APPWorkSpace.UserConfig.RoleName == "Ente_Fruitore" || 
                     APPWorkSpace.UserConfig.RoleName == "Ente_Gestore" || 
                     APPWorkSpace.UserConfig.RoleName == "Administrator" ||
-                    APPWorkSpace.UserConfig.RoleName.ToLower() == strUSERNAME_DIRIGENTE.ToLower())
+                    APPWorkSpace.UserConfig.RoleName.ToLower() == roleDirigente.ToLower())
                     pItems.Add(HomeMenuItem.Create("VIRTUAL_BADGE_SHOW", "Virtual Badge", "qrcode1.png"));
 
                 if (APPWorkSpace.UserConfig.RoleName == "Dipendente" ||
@@ -235,7 +235,7 @@ namespace com.albedex.fendaria.Pages
                     APPWorkSpace.UserConfig.RoleName == "Ente_Fruitore" ||
                     APPWorkSpace.UserConfig.RoleName == "Ente_Gestore" ||
                     APPWorkSpace.UserConfig.RoleName == "Administrator" ||
-                    APPWorkSpace.UserConfig.RoleName.ToLower() == strUSERNAME_DIRIGENTE.ToLower())
+                    APPWorkSpace.UserConfig.RoleName.ToLower() == roleDirigente.ToLower())
                     pItems.Add(HomeMenuItem.Create("ORDERS", "Pasti consumati", "orders1.png"));
 
                 if (APPWorkSpace.UserConfig.RoleName == "Esercente" || APPWorkSpace.UserConfig.RoleName == "Esercente_PuntoVendita")
@@ -247,7 +247,7 @@ namespace com.albedex.fendaria.Pages
                     APPWorkSpace.UserConfig.RoleName == "Ente_Fruitore" ||
                     APPWorkSpace.UserConfig.RoleName == "Ente_Gestore" ||
                     APPWorkSpace.UserConfig.RoleName == "Administrator" ||
-                    APPWorkSpace.UserConfig.RoleName.ToLower() == strUSERNAME_DIRIGENTE.ToLower())
+                    APPWorkSpace.UserConfig.RoleName.ToLower() == roleDirigente.ToLower())
                     pItems.Add(HomeMenuItem.Create("SUPPLY_POINTS", "Dove mangiare", "restaurant1.png"));
 
                 pItems.Add(HomeMenuItem.Create("LOGOUT", "Esci", "exit1.png"));
