@@ -35,30 +35,30 @@ public partial class PageForgotPassword : ContentPage
 
         // Each click builds a new request, with both handlers attached before Execute so either
         // outcome reaches this page.
-        HTTPRequestForgotPassword httpLogin = new HTTPRequestForgotPassword();
-        httpLogin.OnComplete += HttpLogin_OnComplete;
-        httpLogin.OnError += HttpLogin_OnError;
-        httpLogin.Username = sUserName;
-        httpLogin.Execute();
+        HTTPRequestForgotPassword httpForgotPassword = new HTTPRequestForgotPassword();
+        httpForgotPassword.OnComplete += HttpRequestForgotPassword_OnComplete;
+        httpForgotPassword.OnError += HttpRequestForgotPassword_OnError;
+        httpForgotPassword.Username = sUserName;
+        httpForgotPassword.Execute();
     }
 
-    private void HttpLogin_OnError(object? sender, EventArgs e)
+    private void HttpRequestForgotPassword_OnError(object? sender, EventArgs e)
     {
-        HTTPRequestForgotPassword httpLogin = (HTTPRequestForgotPassword)sender;
-        DisplayAlert("Errore Cambio Passowrd", httpLogin.ErrorDescription, "OK");
+        HTTPRequestForgotPassword httpForgotPassword = (HTTPRequestForgotPassword)sender;
+        DisplayAlert("Errore Cambio Passowrd", httpForgotPassword.ErrorDescription, "OK");
     }
 
-    private void HttpLogin_OnComplete(object? sender, EventArgs e)
+    private void HttpRequestForgotPassword_OnComplete(object? sender, EventArgs e)
     {
-        HTTPRequestForgotPassword httpLogin = (HTTPRequestForgotPassword)sender;
+        HTTPRequestForgotPassword httpForgotPassword = (HTTPRequestForgotPassword)sender;
         // A completed request with Result false is treated as a failure and shows
         // ErrorDescription.
-        if (httpLogin.Result == true)
+        if (httpForgotPassword.Result == true)
         { 
             DisplayAlert("Richiesta password", "Abbiamo inviato una mail all'indirizzo indicato.", "OK");
         }
         else
-            DisplayAlert("Richiesta password fallita", httpLogin.ErrorDescription, "OK");
+            DisplayAlert("Richiesta password fallita", httpForgotPassword.ErrorDescription, "OK");
 
     }
 }
