@@ -57,18 +57,18 @@ public partial class Dashboard : FlyoutPage
     private void StartHTTPLogin()
     {
         LoginData logindata = LoginData.GetLoginData();
-        HTTPLogin task = new HTTPLogin();
+        HTTPLogin httpLogin = new HTTPLogin();
 
-        task.OnComplete += HttpLogin_OnComplete;
-        task.OnError += HttpLogin_OnError;
+        httpLogin.OnComplete += HttpLogin_OnComplete;
+        httpLogin.OnError += HttpLogin_OnError;
 
         ServiceURL.BaseURL = logindata.BaseURL;
 
 
-        task.Username = logindata.Username;
-        task.Password = logindata.Password;
+        httpLogin.Username = logindata.Username;
+        httpLogin.Password = logindata.Password;
 
-        task.Execute();
+        httpLogin.Execute();
     }
 
     void HttpLogin_OnError(object sender, EventArgs e)
@@ -88,10 +88,10 @@ public partial class Dashboard : FlyoutPage
 
     private void StartHTTPGetConfig()
     {
-        HTTPGetConfig task = new HTTPGetConfig();
-        task.OnComplete += HttpGetConfig_OnComplete;
-        task.OnError += HttpGetConfig_OnError;
-        task.Execute();
+        HTTPGetConfig httpGetConfig = new HTTPGetConfig();
+        httpGetConfig.OnComplete += HttpGetConfig_OnComplete;
+        httpGetConfig.OnError += HttpGetConfig_OnError;
+        httpGetConfig.Execute();
     }
 
     async void HttpGetConfig_OnError(object sender, EventArgs e)
