@@ -94,7 +94,7 @@ namespace com.albedex.fendaria
         {
             // The sender is the request that raised the event, and ErrorDescription comes from it.
             HTTP.EndPointsHTTPLogin httpLogin = (HTTP.EndPointsHTTPLogin)sender;
-                this.DisplayAlert("Login fallito", httpLogin.ErrorDescription, "OK");
+            this.DisplayAlert("Login fallito", httpLogin.ErrorDescription, "OK");
         }
 
         private void HttpLogin_OnComplete(object? sender, EventArgs e)

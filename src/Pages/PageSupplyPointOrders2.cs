@@ -65,8 +65,7 @@ public partial class PageSupplyPointOrders2 : ContentPage, IPageDateRangeFilter,
         btnFilterSupplyPoints.IsVisible = APPWorkSpace.UserConfig.RoleName == "Esercente";
         if (ItemSelected == null)
         {
-        LoadOrders();
-        
+            LoadOrders();
         }
     }
 
@@ -103,8 +102,8 @@ public partial class PageSupplyPointOrders2 : ContentPage, IPageDateRangeFilter,
 
     private void BtnBack_Clicked(object sender, EventArgs e)
     {
-            HonestlyticsManager.RegisterEvent("PageSupplyPointOrders2", "BtnBack_Clicked", UserEventType.user_action);
-            Navigation.PopAsync();
+        HonestlyticsManager.RegisterEvent("PageSupplyPointOrders2", "BtnBack_Clicked", UserEventType.user_action);
+        Navigation.PopAsync();
     }
 
     private void btnState_Clicked(object sender, EventArgs e)
