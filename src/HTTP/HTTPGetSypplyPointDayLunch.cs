@@ -41,47 +41,46 @@ namespace com.albedex.fendaria.HTTP
 
                 foreach (JObject job in jar)
                 {
-                    SupplyPointDayLunch superyPoint = new SupplyPointDayLunch();
-                    superyPoint.ID = (int)job["idSupplyPoint"];
-                    superyPoint.pIDMenu = (int)job["idmenu"];
-                    superyPoint.Description = job["description"].ToString();
+                    SupplyPointDayLunch supplyPoint = new SupplyPointDayLunch();
+                    supplyPoint.ID = (int)job["idSupplyPoint"];
+                    supplyPoint.IDMenu = (int)job["idmenu"];
+                    supplyPoint.Description = job["description"].ToString();
                     var news = job["news"];
                     if (news != null && news.Type == JTokenType.Array)
                     {
-                        superyPoint.News = NewsItem.FromJArray((JArray)job["news"]);
+                        supplyPoint.News = NewsItem.FromJArray((JArray)job["news"]);
                         var newsToRead = job["newsToRead"];
                         if (newsToRead != null && newsToRead.Type == JTokenType.Array)
                         {
-                            string json = newsToRead.ToString();
-                            superyPoint.NewsToRead = JsonConvert.DeserializeObject<List<int>>(json);
+                            supplyPoint.NewsToRead = JsonConvert.DeserializeObject<List<int>>(newsToRead.ToString());
                         }
                     }
 
 
                     IdMenu objMenu = new IdMenu();
-                    if (!pointDic.ContainsKey(superyPoint.ID))
+                    if (!pointDic.ContainsKey(supplyPoint.ID))
                     {
-                        objMenu.IDMenu = superyPoint.pIDMenu;
+                        objMenu.IDMenu = supplyPoint.IDMenu;
                         objMenu.Description = "Menu " + indice.ToString();
-                        superyPoint.Menus.Add(objMenu);
+                        supplyPoint.Menus.Add(objMenu);
                         if (job.ContainsKey("menuDescription"))
                         {
                             objMenu.MenuDescription = job["menuDescription"].ToString();
                         }
                             
-                        pointDic.Add(superyPoint.ID, superyPoint);
-                        pointList.Add(superyPoint);
+                        pointDic.Add(supplyPoint.ID, supplyPoint);
+                        pointList.Add(supplyPoint);
                     }
                     else
                     {
-                        objMenu.IDMenu = superyPoint.pIDMenu;
+                        objMenu.IDMenu = supplyPoint.IDMenu;
                         objMenu.Description = "Menu " + indice.ToString();
 
                         if (job.ContainsKey("menuDescription"))
                             objMenu.MenuDescription = job["menuDescription"].ToString();
 
 
-                        var existingPoint = pointDic[superyPoint.ID];
+                        var existingPoint = pointDic[supplyPoint.ID];
                         SupplyPointDayLunch tmpPoint = pointList.Find(x => x.ID == existingPoint.ID);
                         pointList.Remove(tmpPoint);
                         tmpPoint.Menus.Add(objMenu);
