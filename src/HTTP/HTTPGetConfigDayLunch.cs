@@ -64,7 +64,7 @@ namespace com.albedex.fendaria.HTTP
                 vUserConfig.SchoolDescription = vData["descrizionescuola"].ToString();
                 vUserConfig.ClassCode = vData["codiceclasse"].ToString();
                 vUserConfig.ClassDescription = vData["descrizioneclasse"].ToString();
-                List<ServiceItem> retList1= new List<ServiceItem>();
+                List<ServiceItem> serviceList = new List<ServiceItem>();
                 if (vServices != null && vServices.Count > 0)
                 {
                     foreach (JObject vPdrecord in vServices)
@@ -83,50 +83,50 @@ namespace com.albedex.fendaria.HTTP
                             APPWorkSpace.serviceIdLuch = vtempService.ID.ToString();
                         }
 
-                        retList1.Add(vtempService);
+                        serviceList.Add(vtempService);
                     }
 
 
                 }
-                vUserConfig.Services = retList1;
-                List<ServiceItem> retList2 = new List<ServiceItem>();
+                vUserConfig.Services = serviceList;
+                List<ServiceItem> firstServices = new List<ServiceItem>();
                 for (int ix = 0; ix < vUserConfig.Services.Count; ix++)
                 {
                     if (ix >= 4) break;
-                    retList2.Add(vUserConfig.Services[ix]);
+                    firstServices.Add(vUserConfig.Services[ix]);
                 }
                 vUserConfig.Services.Clear();
-                vUserConfig.Services = retList2;
+                vUserConfig.Services = firstServices;
                 vUserConfig.DayRefezione = vData["dayRefezione"].ToString();
 
-                List<string> retList3 = new List<string>();
+                List<string> holidayList = new List<string>();
                 if (vDaysHoliday != null && vDaysHoliday.Count > 0)
                 {
                     foreach (JObject vPdrecord in vDaysHoliday)
                     {
 
                         //ORA VA NASCOSTO
-                        retList3.Add("");
+                        holidayList.Add("");
                     }
                 }
-                vUserConfig.DaysHoliday = retList3;
+                vUserConfig.DaysHoliday = holidayList;
 
-                List<DayBookedConfig> retList4 = new List<DayBookedConfig>();
+                List<DayBookedConfig> bookedDayList = new List<DayBookedConfig>();
                 if (vDaysBooked != null && vDaysBooked.Count > 0)
                 {
                     foreach (JObject vPdrecord in vDaysBooked)
                     {
 
-                        DayBookedConfig vtempDays = new DayBookedConfig();
-                        vtempDays.Day = (vPdrecord["Day"]).ToString();
+                        DayBookedConfig bookedDay = new DayBookedConfig();
+                        bookedDay.Day = (vPdrecord["Day"]).ToString();
                         if (vPdrecord["Consumato"] != null)
                         {
-                            vtempDays.Consumato = (bool)vPdrecord["Consumato"];
+                            bookedDay.Consumato = (bool)vPdrecord["Consumato"];
                         } 
-                        retList4.Add(vtempDays);
+                        bookedDayList.Add(bookedDay);
                     }
                 }
-                vUserConfig.DaysBooked = retList4;
+                vUserConfig.DaysBooked = bookedDayList;
                 VirtualBadgeItem vVB = new VirtualBadgeItem();
 
                 if (vData["virtualBadge"] != null)
