@@ -61,8 +61,8 @@ namespace com.albedex.fendaria.HTTP
                 {
                     if (!String.IsNullOrEmpty(vResponse.ContentString))
                     {
-                        JObject jOscheduleModel = JObject.Parse(vResponse.ContentString);
-                        SetError((string)jOscheduleModel["resultDescription"]);
+                        JObject errorJson = JObject.Parse(vResponse.ContentString);
+                        SetError((string)errorJson["resultDescription"]);
                     }
 
                     if (OnError != null) OnError(this, EventArgs.Empty);

@@ -41,8 +41,8 @@ namespace com.albedex.fendaria.HTTP
             int ok = (int)res["result"];
             if (ok == 0)
             {
-                JArray stores = (JArray)res["orders"];
-                foreach (JObject job in stores)
+                JArray orders = (JArray)res["orders"];
+                foreach (JObject job in orders)
                     rv.Add(OrderItem.FromJSON(job));
             }
 
