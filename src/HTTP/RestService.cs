@@ -45,7 +45,7 @@ namespace com.albedex.fendaria.HTTP
                 else
                 {
                     string theURL = req.URL;
-                    if (Core.APPWorkSpace.Login != "DAY_LUNCH")
+                    if (Core.APPWorkSpace.Login != App.DayLunch)
                     {
                         theURL = req.URL.ToLower();
                     }
