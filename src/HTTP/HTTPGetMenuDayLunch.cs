@@ -128,15 +128,15 @@ namespace com.albedex.fendaria.HTTP
             vRequestInfo.ShowLoader = true;
 
 
-            string d1 = date.ToString("yyyy/MM/dd", System.Globalization.CultureInfo.InvariantCulture).Replace("/", "");
+            string day = date.ToString("yyyy/MM/dd", System.Globalization.CultureInfo.InvariantCulture).Replace("/", "");
 
-            String retString = ServiceURL.GetMenuDayLunch.Replace("{date}", d1);
+            String url = ServiceURL.GetMenuDayLunch.Replace("{date}", day);
             if (FullDetail)
             {
-                retString = ServiceURL.GetDayMenuFull.Replace("{date}", d1);
+                url = ServiceURL.GetDayMenuFull.Replace("{date}", day);
             }
 
-            vRequestInfo.URL = retString.Replace("{id}", id); ;
+            vRequestInfo.URL = url.Replace("{id}", id);
 
             return vRequestInfo;
         }
