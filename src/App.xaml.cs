@@ -21,8 +21,8 @@ namespace com.albedex.fendaria
     public partial class App : Application
     {
         public static Dashboard RootPage;
-        public static DashboardDayLunch RootPage1;
-        public static DLMasterPassword RootPage2;
+        public static DashboardDayLunch RootPageDayLunch;
+        public static DLMasterPassword RootPagePassword;
         public const string EasyLunch = "EASY_LUNCH";
         public const string DayLunch = "DAY_LUNCH";
         public static NavigationPage NavigationPage { get; private set; }
@@ -49,7 +49,7 @@ namespace com.albedex.fendaria
                 }
                 else
                 {
-                    return RootPage1.IsPresented;
+                    return RootPageDayLunch.IsPresented;
                 }
             }
             set
@@ -60,7 +60,7 @@ namespace com.albedex.fendaria
                 }
                 else
                 {
-                    RootPage1.IsPresented = value;
+                    RootPageDayLunch.IsPresented = value;
                 }
             }
         }
@@ -162,10 +162,10 @@ namespace com.albedex.fendaria
             else
             {
                 NavigationPage = new NavigationPage(new DLForgotPassword());
-                RootPage2 = new DLMasterPassword();
-                RootPage2.Flyout = menu;
-                RootPage2.Detail = NavigationPage;
-                MainPage = RootPage2;
+                RootPagePassword = new DLMasterPassword();
+                RootPagePassword.Flyout = menu;
+                RootPagePassword.Detail = NavigationPage;
+                MainPage = RootPagePassword;
             }
 
             NavigationPage.BarBackgroundColor = Color.FromHex("268A60");
@@ -186,10 +186,10 @@ namespace com.albedex.fendaria
             pageDashboardDayLunch.WithButtonBack = true;
 
             NavigationPage = new NavigationPage(new pageDashboardDayLunch());
-            RootPage1 = new DashboardDayLunch();
-            RootPage1.Flyout = menu;
-            RootPage1.Detail = NavigationPage;
-            MainPage = RootPage1;
+            RootPageDayLunch = new DashboardDayLunch();
+            RootPageDayLunch.Flyout = menu;
+            RootPageDayLunch.Detail = NavigationPage;
+            MainPage = RootPageDayLunch;
 
             NavigationPage.BarBackgroundColor = Color.FromHex("268A60");
             NavigationPage.BarTextColor = Colors.White;
@@ -218,10 +218,10 @@ namespace com.albedex.fendaria
                 {
                     NavigationPage = new NavigationPage(new pageDashboardDayLunch());
                 }
-                RootPage1 = new DashboardDayLunch();
-                RootPage1.Flyout = menu;
-                RootPage1.Detail = NavigationPage;
-                MainPage = RootPage1;
+                RootPageDayLunch = new DashboardDayLunch();
+                RootPageDayLunch.Flyout = menu;
+                RootPageDayLunch.Detail = NavigationPage;
+                MainPage = RootPageDayLunch;
             }
 
             NavigationPage.BarBackgroundColor = Color.FromHex("268A60");
