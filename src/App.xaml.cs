@@ -129,10 +129,10 @@ namespace com.albedex.fendaria
                 if (!loadingPagePresent)
                 {
                     loadingPagePresent = true;
-                    var sLoadingpage = App.Current.Handler.MauiContext.Services.GetService<ILodingPageService>();
-                    if (sLoadingpage != null)
+                    var loadingPageService = App.Current.Handler.MauiContext.Services.GetService<ILodingPageService>();
+                    if (loadingPageService != null)
                     {
-                        sLoadingpage.ShowLoadingPage();
+                        loadingPageService.ShowLoadingPage();
                     }
                 }
             });
@@ -142,11 +142,11 @@ namespace com.albedex.fendaria
         {
             MainThread.BeginInvokeOnMainThread(() =>
             {
-                var sLoadingpage = App.Current.Handler.MauiContext.Services.GetService<ILodingPageService>();
-                if (sLoadingpage != null)
+                var loadingPageService = App.Current.Handler.MauiContext.Services.GetService<ILodingPageService>();
+                if (loadingPageService != null)
                 {
                     loadingPagePresent = false;
-                    sLoadingpage.HideLoadingPage();
+                    loadingPageService.HideLoadingPage();
                 }
             });
         }
@@ -323,8 +323,8 @@ namespace com.albedex.fendaria
     {
         private static CultureInfo CreateInvariantCultureWithIso8601()
         {
-            var cultureInfoVm = (CultureInfo)CultureInfo.InvariantCulture.Clone();
-            cultureInfoVm.DateTimeFormat = new DateTimeFormatInfo
+            var cultureInfo = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            cultureInfo.DateTimeFormat = new DateTimeFormatInfo
             {
                 AMDesignator = "AM",
                 DateSeparator = "-",
@@ -341,7 +341,7 @@ namespace com.albedex.fendaria
                 YearMonthPattern = "yyyy MMMM",
                 Calendar = new GregorianCalendar()
             };
-            return CultureInfo.ReadOnly(cultureInfoVm);
+            return CultureInfo.ReadOnly(cultureInfo);
         }
 
         public static CultureInfo InvariantCultureWithIso8601 { get; } = CreateInvariantCultureWithIso8601();
