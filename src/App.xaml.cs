@@ -82,10 +82,8 @@ namespace com.albedex.fendaria
             APPWorkSpace.EventsGetIntance().HttpBaseExecuted += App_HttpBaseExecuted;
             APPWorkSpace.EventsGetIntance().HttpBaseExecuting += App_HttpBaseExecuting;
 
-            Task.Run(async () =>
-            {
-                await CheckFileHonestlyticsToSend();
-            });
+            // lists the files before the first page opens this start's session file, so only earlier sessions are sent
+            _ = CheckFileHonestlyticsToSend();
             Current.PageAppearing += current_PageAppearing;
             Current.PageDisappearing += current_PageDisappearing;
             if (LoginData.Exists)
